@@ -1,0 +1,18 @@
+using System.Collections.Generic;
+using System.Linq;
+
+namespace MonitorIntegracaoECommerce.Infrastructure.MU.DTO
+{
+    public class PageMessageDto<T>
+    {
+        public IEnumerable<T> Entities { get; set; }
+        public bool HasEntities { get { return Entities != null && Entities.Any(); } }
+
+        public int ActualPage { get; set; }
+        public bool IsLastPage { get; set; }
+        public int PageCount { get; set; }
+        public int PageSize { get; set; }
+        public int RowsCount { get; set; }
+        public int StartIndex { get; set; }
+    }
+}

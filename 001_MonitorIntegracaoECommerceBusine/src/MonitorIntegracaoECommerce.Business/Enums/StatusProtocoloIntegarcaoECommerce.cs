@@ -1,0 +1,9 @@
+namespace MonitorIntegracaoECommerce.Enums
+{
+    public enum StatusProtocoloIntegarcaoECommerce : int
+    {
+        PENDENTE = 0,
+        FINALIZADO = 1,
+        FALHA = 2
+    }
+}

@@ -1,0 +1,8 @@
+namespace MonitorIntegracaoECommerce.Enums
+{
+    public enum TipoApiMu : int
+    {
+        ApiRest = 0,
+        ApiEnterprise = 1,
+    }
+}

@@ -1,0 +1,12 @@
+using MonitorIntegracaoECommerce.Enums;
+using System;
+
+namespace MonitorIntegracaoECommerce.Business.Interfaces
+{
+    public interface IPedidoService
+    {
+        void IntegrarPedidos();
+
+        event Action<PlataformaIntegradorECommerce>? OnFinalizar;
+    }
+}

@@ -1,0 +1,12 @@
+using MonitorIntegracaoECommerce.Enums;
+using System;
+
+namespace MonitorIntegracaoECommerce.Business.Interfaces
+{
+    public interface IProdutoService
+    {
+        void BuscarProdutosErpParaECommerce();
+
+        event Action<PlataformaIntegradorECommerce, bool, DateTime>? OnFinalizar;
+    }
+}
