@@ -365,7 +365,7 @@ namespace MonitorIntegracaoECommerce.Business.Services
 
         public ParametrizacoesECommerceDto ObterParametrizacao(string nomeInternoParamentro)
         {
-            return _dicionarioParametros.GetValueOrDefault(nomeInternoParamentro ?? "");
+            return _dicionarioParametros.TryGetValue(nomeInternoParamentro ?? "", out var parametrizacao) ? parametrizacao : null;
         }
 
         public PlataformaECommerceDto ObterConfiguracaoPlataformaIderis(bool buscarApi)

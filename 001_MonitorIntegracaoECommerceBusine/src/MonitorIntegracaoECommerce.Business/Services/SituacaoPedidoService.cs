@@ -8,6 +8,7 @@ using MonitorIntegracaoECommerce.Infrastructure.MU;
 using MonitorIntegracaoECommerce.Infrastructure.MU.DTO;
 using MonitorIntegracaoECommerce.Infrastructure.MU.DTO.Geral;
 using MonitorIntegracaoECommerce.Infrastructure.MU.DTO.Log;
+using Serilog;
 using Serilog.Core;
 using System;
 using System.Collections.Generic;
@@ -669,7 +670,7 @@ namespace MonitorIntegracaoECommerce.Business.Services
                         LogInfo("Verificando se a nota: " + nota.NumeroNota + " | série: " + nota.Serie + " | ChaveAcesso: " + nota.ChaveDeAcessoNFe + ", já foi enviada ao integrador " + _iderisRepository.ObterNomePlataformaIntegracao() + ".");
                         var retornoNota = _iderisRepository.ObterNotaFiscalPorIdPedido(pedido.IdPedidoECommerce, GetLogger());
 
-                        if (retornoNota.Status == ResultadoOperacaoStatus.RequestSucesso)
+                        if (retornoNota.Status == StatusOperacao.SUCESSO)
                         {
                             if (retornoNota?.Resultado?.ObjetoRetorno?.ChaveNota == nota.ChaveDeAcessoNFe)
                             {
@@ -680,7 +681,7 @@ namespace MonitorIntegracaoECommerce.Business.Services
 
                         if (!notaJaIntegrada)
                         {
-                            if (retornoNota.Status == ResultadoOperacaoStatus.RequestSucesso && retornoNota.Resultado == null)
+                            if (retornoNota.Status == StatusOperacao.SUCESSO && retornoNota.Resultado == null)
                             {
                                 LogInfo("Nota: " + nota.NumeroNota + " | série: " + nota.Serie + " | ChaveAcesso: " + nota.ChaveDeAcessoNFe + ", AINDA NÃO FOI ENVIADA ao integrador " + _iderisRepository.ObterNomePlataformaIntegracao() + ".");
                             }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using AutoMapper;
+using MonitorIntegracaoECommerce.Business.Services;
 using MonitorIntegracaoECommerce.Configuration;
 using MonitorIntegracaoECommerce.Enums;
 using MonitorIntegracaoECommerce.Infrastructure.MU;
@@ -110,7 +111,7 @@ namespace MonitorIntegracaoECommerce.Test.Infrastructure.MU
             var filtro = new FiltroMuDto
             {
                 OidPlataforma = 39598,
-                ObjetoIntegracao = ObjetoIntegracaoECommerce.ProdutoECommerce.ToString(),
+                ObjetoIntegracao = ObjetoIntegracaoECommerce.PRODUTO.ToString(),
                 DataAtualizacao = "2020-01-01T18:30:39.3675902-03:00"
             };
 
@@ -225,7 +226,7 @@ namespace MonitorIntegracaoECommerce.Test.Infrastructure.MU
             // Arrange
             var filtro = new FiltroParametrizacoesECommerceDto()
             {
-                NomeInternoParametro = nameof(ParametroECommerceEnum.STATUS_PEDIDO_IMPORTAR),
+                NomeInternoParametro = nameof(ParametrizacaoService.STATUS_PEDIDO_IMPORTAR),
                 OidFilial = 1261331547
             };
 
@@ -243,7 +244,7 @@ namespace MonitorIntegracaoECommerce.Test.Infrastructure.MU
             // Arrange
             var filtro = new FiltroParametrizacoesECommerceDto()
             {
-                NomeInternoParametro = nameof(ParametroECommerceEnum.CADASTRAR_CLIENTES_COM_LETRAS_MAIUSCULAS),
+                NomeInternoParametro = nameof(ParametrizacaoService.CADASTRAR_CLIENTES_COM_LETRAS_MAIUSCULAS),
                 OidFilial = 1261331547
             };
 
@@ -260,7 +261,7 @@ namespace MonitorIntegracaoECommerce.Test.Infrastructure.MU
         public void ObterCidadesPorEstado()
         {
             // Arrange  
-            var ufEstado = _muRepository.ObterDicionarioUF().GetValueOrDefault("MINAS GERAIS");
+            var ufEstado = _muRepository.ObterDicionarioUF().TryGetValue("MINAS GERAIS", out var uf) ? uf : null;
 
             var filtro = new FiltroCidadeDto()
             {
@@ -280,7 +281,7 @@ namespace MonitorIntegracaoECommerce.Test.Infrastructure.MU
         public void ObterCidadesPorEstadoErro()
         {
             // Arrange  
-            var ufEstado = _muRepository.ObterDicionarioUF().GetValueOrDefault("Miasdrais");
+            var ufEstado = _muRepository.ObterDicionarioUF().TryGetValue("Miasdrais", out var uf) ? uf : null;
 
             var filtro = new FiltroCidadeDto()
             {
@@ -430,7 +431,7 @@ namespace MonitorIntegracaoECommerce.Test.Infrastructure.MU
             // Arrange
             var filtroParametroECommerce = new FiltroParametroECommerceDto()
             {
-                NomeInternoParametro = nameof(ParametroECommerceEnum.STATUS_PEDIDO_IMPORTAR)
+                NomeInternoParametro = nameof(ParametrizacaoService.STATUS_PEDIDO_IMPORTAR)
             };
 
             // Act
@@ -523,7 +524,7 @@ namespace MonitorIntegracaoECommerce.Test.Infrastructure.MU
             var filtroProtocoloPendenteIntegracao = new FiltroMuDto
             {
                 OidPlataforma = 39598,
-                ObjetoIntegracao = ObjetoIntegracaoECommerce.ProdutoECommerce.ToString(),
+                ObjetoIntegracao = ObjetoIntegracaoECommerce.PRODUTO.ToString(),
                 NumeroPagina = 1,
                 TamanhoPagina = 10
             };
@@ -543,7 +544,7 @@ namespace MonitorIntegracaoECommerce.Test.Infrastructure.MU
             var data = new MuLogIntegracaoSiteDto
             {
                 Id = 14034,
-                StatusProtocolo = nameof(StatusProtocoloEnum.PENDENTE),
+                StatusProtocolo = nameof(StatusProtocoloIntegarcaoECommerce.PENDENTE),
                 Protocolo = "987456",
                 CodigoProdutoIntegrador = "49867"
             };

@@ -7,7 +7,6 @@ using MonitorIntegracaoECommerce.Infrastructure.Ideris.DTO;
 using MonitorIntegracaoECommerce.Infrastructure.MU;
 using MonitorIntegracaoECommerce.Infrastructure.MU.DTO;
 using MonitorIntegracaoECommerce.Infrastructure.MU.DTO.Geral;
-using MonitorIntegracaoECommerce.Infrastructure.MU.DTO.Token;
 using Serilog;
 using Serilog.Core;
 using Serilog.Events;
@@ -206,7 +205,7 @@ namespace MonitorIntegracaoECommerce.Business.Services
 
 
 
-                if (response.Status == ResultadoStatus.OK && response.Resultado.ObjetoRetorno != null)
+                if (response.Status == StatusOperacao.SUCESSO && response.Resultado.ObjetoRetorno != null)
                 {
                     _pedido = response.Resultado.ObjetoRetorno;
 

@@ -185,7 +185,7 @@ namespace MonitorIntegracaoECommerce.Business.Services
                 // BUSCAR PEDIDO INTEGRADOR
                 var responsePedidoIderis = _iderisRepository.ObterPedidoPorCodigoECommerce(pedidoNaoEntregue.NumeroPedidoIntegrador, null);
 
-                if (responsePedidoIderis.Status == OperacaoIntegracaoStatus.Sucesso 
+                if (responsePedidoIderis.Status == StatusOperacao.SUCESSO 
                     && responsePedidoIderis.Resultado.ObjetoRetorno != null)
                 {
                     _pedido = responsePedidoIderis.Resultado.ObjetoRetorno;

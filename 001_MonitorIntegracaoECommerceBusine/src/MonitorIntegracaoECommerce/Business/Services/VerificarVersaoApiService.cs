@@ -26,8 +26,8 @@ namespace MonitorIntegracaoECommerce.Business.Services
                     throw new Exception("Validação de Versão API: " + versaoApi.Error.UserMessage);
                 }
 
-                var arrayVersaoApi = (versaoApi.Data.VersaoAplicacao ?? "").Split(".");
-                var arrayVersaoAceita = (versaoAceita ?? "").Split(".");
+                var arrayVersaoApi = (versaoApi.Data.VersaoAplicacao ?? "").Split('.');
+                var arrayVersaoAceita = (versaoAceita ?? "").Split('.');
 
                 var versaoApiCompara = $"{arrayVersaoApi[0].PadLeft(3, '0')}{arrayVersaoApi[1].PadLeft(5, '0')}{arrayVersaoApi[2].PadLeft(5, '0')}";
                 var versaoAceitaCompara = $"{arrayVersaoAceita[0].PadLeft(3, '0')}{arrayVersaoAceita[1].PadLeft(5, '0')}{arrayVersaoAceita[2].PadLeft(5, '0')}";

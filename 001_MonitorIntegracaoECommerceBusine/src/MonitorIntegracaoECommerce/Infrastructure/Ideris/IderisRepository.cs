@@ -1,5 +1,6 @@
 using AutoMapper;
 using Flurl;
+using Flurl.Http;
 using MonitorIntegracaoECommerce.Configuration;
 using MonitorIntegracaoECommerce.Enums;
 using MonitorIntegracaoECommerce.Helpers;
@@ -24,7 +25,7 @@ namespace MonitorIntegracaoECommerce.Infrastructure.Ideris
         private Mapper _mapper;
         private Logger _log;
         private Logger _logAutenticacao;
-        private readonly string _urlBaseIderis = "https://apiv3.ideris.com.br/";
+        private readonly string _urlBaseIderis = ConfigurationManager.AppSettings["urlBaseIderis"] ?? "https://apiv3.ideris.com.br/";
         private readonly string _atualizarStatusIderis = ConfigurationManager.AppSettings["AtualizarStatusIderis"];
         private readonly string _gerarNumeracaoRandomicaPedidoTeste = ConfigurationManager.AppSettings["GerarNumeracaoRandomicaPedidoTeste"];
         private readonly string _testeImportacaoPedidoIderis = ConfigurationManager.AppSettings["TesteImportacaoNumeroPedidoIderis"];

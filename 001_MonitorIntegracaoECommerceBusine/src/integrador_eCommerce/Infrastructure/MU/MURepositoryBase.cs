@@ -1,7 +1,6 @@
 using MonitorIntegracaoECommerce.Enums;
 using MonitorIntegracaoECommerce.Helpers;
 using MonitorIntegracaoECommerce.Infrastructure.MU.DTO;
-using MonitorIntegracaoECommerce.Repository.Resources;
 using Newtonsoft.Json;
 using Serilog;
 using System;

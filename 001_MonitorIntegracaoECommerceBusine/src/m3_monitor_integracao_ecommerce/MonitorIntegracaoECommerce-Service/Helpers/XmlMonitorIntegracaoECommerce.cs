@@ -27,7 +27,7 @@ namespace MonitorIntegracaoECommerce.Helpers
         {
             var xmlFolderPath = ConfigurationManager.AppSettings["xmlFolderPath"];
             xmlFolderPath = string.IsNullOrWhiteSpace(xmlFolderPath) ? @"c:\MonitorIntegracaoECommerce\xml" : xmlFolderPath;
-            xmlFolderPath = xmlFolderPath.EndsWith('\\') ? xmlFolderPath : $@"{xmlFolderPath}\";
+            xmlFolderPath = xmlFolderPath.EndsWith(Path.DirectorySeparatorChar.ToString()) ? xmlFolderPath : $@"{xmlFolderPath}{Path.DirectorySeparatorChar}";
             return $@"{xmlFolderPath}MonitorIntegracaoECommerce.xml";
         }
 

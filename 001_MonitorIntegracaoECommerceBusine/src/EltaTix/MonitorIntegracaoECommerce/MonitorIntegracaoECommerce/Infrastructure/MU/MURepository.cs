@@ -1,6 +1,6 @@
 using MonitorIntegracaoECommerce.Helpers;
+using MonitorIntegracaoECommerce.Infrastructure.Ideris.DTO;
 using MonitorIntegracaoECommerce.Infrastructure.MU.DTO;
-using MonitorIntegracaoECommerce.Infrastructure.MU.DTO.Comum;
 using Newtonsoft.Json;
 using Serilog;
 using System;
@@ -530,6 +530,13 @@ namespace MonitorIntegracaoECommerce.Infrastructure.MU
             string url = "comum/MuLogErroSite";
 
             return PostComResponse<string, MuLogErroSiteDto>(url, dados);
+        }
+
+        public ResponseMuDto<string> GravarDadosElmahErrorApiMU(ElmahErrorDto dados)
+        {
+            string url = "comum/ElmahError";
+
+            return PostComResponse<string, ElmahErrorDto>(url, dados);
         }
 
         public ResponseMuDto<DadosAdicionaisProdutoECommerceDto> GravarCategoriaProdutoECommerceApiMU(DadosAdicionaisProdutoECommerceDto dto)

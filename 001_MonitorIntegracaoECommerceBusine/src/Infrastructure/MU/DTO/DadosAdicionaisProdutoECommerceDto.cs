@@ -1,0 +1,9 @@
+namespace MonitorIntegracaoECommerce.Infrastructure.MU.DTO
+{
+    public class DadosAdicionaisProdutoECommerceDto
+    {
+        public int Codigo { get; set; }
+        public string Descricao { get; set; }
+        public int OidPlataforma { get; set; }
+    }
+}

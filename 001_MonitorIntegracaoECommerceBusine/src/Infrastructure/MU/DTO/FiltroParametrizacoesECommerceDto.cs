@@ -1,0 +1,7 @@
+namespace MonitorIntegracaoECommerce.Infrastructure.MU.DTO
+{
+    public class FiltroParametrizacoesECommerceDto : FiltroParametroECommerceDto
+    {
+        public int? OidFilial { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace MonitorIntegracaoECommerce.Infrastructure.MU.DTO
+{
+    public class FiltroProdutoMuDto
+    {
+        public int? OidPlataforma { get; set; }
+        public string CodigoProdutoIntegrador { get; set; }
+    }
+}

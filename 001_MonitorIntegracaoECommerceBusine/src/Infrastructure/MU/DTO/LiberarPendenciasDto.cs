@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+
+namespace MonitorIntegracaoECommerce.Infrastructure.MU.DTO
+{
+    public class LiberarPendenciasDto
+    {
+        public int Numero { get; set; }
+        public IEnumerable<InconsistenciasDto> Inconsistencias { get; set; }
+    }
+}

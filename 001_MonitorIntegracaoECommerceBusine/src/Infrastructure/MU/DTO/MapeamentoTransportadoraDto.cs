@@ -1,0 +1,10 @@
+namespace MonitorIntegracaoECommerce.Infrastructure.MU.DTO
+{
+    public class MapeamentoTransportadoraDto
+    {
+        public int OidPlataforma { get; set; }
+        public int? OidFilial { get; set; }
+        public string NomeTransportadoraNoIntegrador { get; set; }
+        public string CodigoTransportadoraNoERP { get; set; }
+    }
+}

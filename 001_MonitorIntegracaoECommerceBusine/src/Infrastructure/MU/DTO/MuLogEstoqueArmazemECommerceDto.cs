@@ -1,0 +1,13 @@
+namespace MonitorIntegracaoECommerce.Infrastructure.MU.DTO
+{
+    public class MuLogEstoqueArmazemECommerceDto : LogBaseDto
+    {
+        public string CodigoArmazemIntegrador { get; set; }
+        public string CodigoProdutoERP { get; set; }
+        public string CodigoInternoERP { get; set; }
+        public int IdProdutoIntegrador { get; set; }
+        public decimal QuantidadeDisponivelERP { get; set; }
+        public decimal QuantidadeReservadaERP { get; set; }
+        public decimal QuantidadeDisponivelIntegrada { get; set; }
+    }
+}

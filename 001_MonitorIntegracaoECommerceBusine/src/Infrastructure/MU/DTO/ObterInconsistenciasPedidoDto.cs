@@ -1,0 +1,7 @@
+namespace MonitorIntegracaoECommerce.Infrastructure.MU.DTO
+{
+    public class ObterInconsistenciasPedidoDto
+    {
+        public DomainDataDto DomainData { get; set; }
+    }
+}

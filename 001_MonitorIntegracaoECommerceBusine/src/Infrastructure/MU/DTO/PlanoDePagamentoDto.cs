@@ -1,0 +1,9 @@
+namespace MonitorIntegracaoECommerce.Infrastructure.MU.DTO
+{
+    public class PlanoDePagamentoDto
+    {
+        public int Oid { get; set; }
+        public string Codigo { get; set; }
+        public string Descricao { get; set; }
+    }
+}

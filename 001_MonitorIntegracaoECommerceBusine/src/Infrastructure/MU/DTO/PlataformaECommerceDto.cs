@@ -1,0 +1,8 @@
+namespace MonitorIntegracaoECommerce.Infrastructure.MU.DTO
+{
+    public class PlataformaECommerceDto
+    {
+        public int OidFilial { get; set; }
+        public bool CancelaPedidoIntegrador { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace MonitorIntegracaoECommerce.Infrastructure.MU.DTO
+{
+    public class RetornoApiMuDto
+    {
+        public string dado { get; set; }
+    }
+}

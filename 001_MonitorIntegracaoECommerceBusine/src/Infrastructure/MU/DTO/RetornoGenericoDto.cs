@@ -1,0 +1,7 @@
+namespace MonitorIntegracaoECommerce.Infrastructure.MU.DTO
+{
+    public class RetornoGenericoDto
+    {
+        public string Error { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace MonitorIntegracaoECommerce.Infrastructure.Ideris.DTO
+{
+    public class AtualizarStatusPedidoIderisReturnDto
+    {
+        public bool AtualizadoComSucesso { get; set; }
+    }
+}

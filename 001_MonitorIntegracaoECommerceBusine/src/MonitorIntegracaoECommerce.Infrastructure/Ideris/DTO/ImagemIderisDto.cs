@@ -1,0 +1,7 @@
+namespace MonitorIntegracaoECommerce.Infrastructure.Ideris.DTO
+{
+    public class ImagemIderisDto
+    {
+        public string Url { get; set; }
+    }
+}

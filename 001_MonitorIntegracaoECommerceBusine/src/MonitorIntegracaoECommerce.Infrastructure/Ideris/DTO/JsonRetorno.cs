@@ -1,0 +1,7 @@
+namespace MonitorIntegracaoECommerce.Infrastructure.Ideris.DTO
+{
+    public class JsonRetorno
+    {
+        public string Json { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace MonitorIntegracaoECommerce.Infrastructure.Ideris.DTO
+{
+    public class ProdutoCompostoIderisDto
+    {
+        public int IdProdutoVinculado { get; set; }
+        public string SkuProdutoVinculado { get; set; }
+        public int QuantidadeProdutoVinculado { get; set; }
+    }
+}

@@ -1,0 +1,10 @@
+using System;
+
+namespace MonitorIntegracaoECommerce.Helpers
+{
+    public class TooManyRequestsException : Exception
+    {
+        public TooManyRequestsException(string message) : base(message)
+        { }
+    }
+}
