@@ -2,6 +2,7 @@ namespace MonitorIntegracaoECommerce.Infrastructure.MU.DTO
 {
     public class ProdutoECommerceDto
     {
+        public int IdProdutoErp { get; set; }
         public int IdProdutoIntegrador { get; set; }
         public string CodigoProdutoIntegrador { get; set; }
         public string Titulo { get; set; }

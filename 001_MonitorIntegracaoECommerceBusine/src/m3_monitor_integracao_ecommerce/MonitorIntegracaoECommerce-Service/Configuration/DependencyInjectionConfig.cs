@@ -26,6 +26,7 @@ namespace MonitorIntegracaoECommerce.Configuration
                                .CreateLogger();
 
             services.AddSingleton(logger);
+            Log.Logger = logger;
 
             // Repositórios
             services.AddScoped<IMURepository, MURepository>();
