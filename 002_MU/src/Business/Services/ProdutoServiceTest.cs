@@ -1,0 +1,51 @@
+using Microsoft.Extensions.DependencyInjection;
+using MonitorIntegracaoECommerce.Business.Interfaces;
+using MonitorIntegracaoECommerce.Configuration;
+using MonitorIntegracaoECommerce.Enums;
+using MonitorIntegracaoECommerce.Infrastructure.Ideris;
+using MonitorIntegracaoECommerce.Infrastructure.MU;
+using MonitorIntegracaoECommerce.Infrastructure.MU.DTO;
+using Xunit;
+
+namespace MonitorIntegracaoECommerce.Test.Business.Services
+{
+    public class ProdutoServiceTest
+    {
+        [Fact]
+        public void BuscarProdutosErpParaECommerce()
+        {
+            // Arrange
+            var services = new ServiceCollection();
+            DependencyInjectionConfig.ResolveDependencies(services);
+            var serviceProvider = services.BuildServiceProvider();
+
+            var produtoService = serviceProvider.GetRequiredService<IProdutoService>();
+            var iderisRepository = serviceProvider.GetRequiredService<IIderisRepository>();
+            var muRepository = serviceProvider.GetRequiredService<IMURepository>();
+
+            bool? sucesso = null;
+            produtoService.OnFinalizar += (plataforma, sucessoExecucao, data) => sucesso = sucessoExecucao;
+
+            // Act
+            produtoService.BuscarProdutosErpParaECommerce();
+
+            // Assert
+            Assert.False(sucesso);
+
+            foreach (var sku in new[] { "PRD-NOVO-001", "987456" })
+            {
+                var produtoIderis = iderisRepository.ObterProdutoIntegradorPorSku(sku);
+                Assert.Equal(StatusOperacao.SUCESSO, produtoIderis.Status);
+                Assert.NotEmpty(iderisRepository.ObterModeloAnuncioPorSku(sku).Resultado.ObjetoRetorno);
+
+                var produtoMu = muRepository.ObterProdutoErp(new FiltroProdutoMuDto { OidPlataforma = iderisRepository.ObterOidPlataforma(), CodigoProdutoIntegrador = sku });
+                Assert.False(produtoMu.HasError);
+                Assert.Equal(produtoIderis.Resultado.ObjetoRetorno.Id, produtoMu.Data.IdProdutoIntegrador);
+                Assert.Equal(produtoMu.Data.Nome, produtoIderis.Resultado.ObjetoRetorno.Title);
+            }
+
+            Assert.Equal(99, iderisRepository.ObterProdutoIntegradorPorSku("987456").Resultado.ObjetoRetorno.Id);
+            Assert.Equal(StatusOperacao.ERRO, iderisRepository.ObterProdutoIntegradorPorSku("PRD RECUSADO 003").Status);
+        }
+    }
+}
