@@ -1,9 +1,6 @@
 using System;
-using System.Collections.Specialized;
-using System.Configuration;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Xml.Linq;
 using Microsoft.Extensions.DependencyInjection;
 using MonitorIntegracaoECommerce.Application;
@@ -29,7 +26,36 @@ namespace MonitorIntegracaoECommerce.Test
         [Fact]
         public void StartUpSemOidIntegradorIderis()
         {
-            // Arrange
+            // Arrange: o App.config sem OidIntegradorIderis, num domínio de aplicação só para esta partida
+            var configuracao = XDocument.Load(AppDomain.CurrentDomain.SetupInformation.ConfigurationFile);
+            configuracao.Descendants("add").Single(a => (string)a.Attribute("key") == "OidIntegradorIderis").Remove();
+            var caminhoConfiguracao = Path.Combine(Path.GetTempPath(), $"MonitorSemOidIntegradorIderis-{Guid.NewGuid():N}.config");
+            configuracao.Save(caminhoConfiguracao);
+
+            var dominio = AppDomain.CreateDomain("SemOidIntegradorIderis", null, new AppDomainSetup
+            {
+                ApplicationBase = AppDomain.CurrentDomain.BaseDirectory,
+                ConfigurationFile = caminhoConfiguracao
+            });
+
+            try
+            {
+                // Act
+                dominio.DoCallBack(IniciarMonitor);
+
+                // Assert
+                Assert.Equal("Parâmetro 'OidIntegradorIderis' de inicialização do monitor não definido. O monitor não poderá ser iniciado.",
+                    dominio.GetData("erro"));
+            }
+            finally
+            {
+                AppDomain.Unload(dominio);
+                File.Delete(caminhoConfiguracao);
+            }
+        }
+
+        private static void IniciarMonitor()
+        {
             var services = new ServiceCollection();
             DependencyInjectionConfig.ResolveDependencies(services);
             var provider = services.BuildServiceProvider();
@@ -48,24 +74,15 @@ namespace MonitorIntegracaoECommerce.Test
                 provider.GetRequiredService<ILogger>(),
                 provider.GetRequiredService<IVerificarVersaoApiService>());
 
-            var appSettings = ConfigurationManager.AppSettings;
-            var somenteLeitura = typeof(NameObjectCollectionBase).GetProperty("IsReadOnly", BindingFlags.Instance | BindingFlags.NonPublic);
-            var oidIntegrador = appSettings["OidIntegradorIderis"];
-            somenteLeitura.SetValue(appSettings, false);
-            appSettings["OidIntegradorIderis"] = "";
-
             try
             {
-                // Act
-                var erro = Assert.Throws<Exception>(() => main.StartUp());
-
-                // Assert
-                Assert.Equal("Parâmetro 'OidIntegradorIderis' de inicialização do monitor não definido. O monitor não poderá ser iniciado.", erro.Message);
+                main.StartUp();
+                AppDomain.CurrentDomain.SetData("erro", "StartUp não recusou a partida.");
+                main.ShutDown();
             }
-            finally
+            catch (Exception ex)
             {
-                appSettings["OidIntegradorIderis"] = oidIntegrador;
-                somenteLeitura.SetValue(appSettings, true);
+                AppDomain.CurrentDomain.SetData("erro", ex.Message);
             }
         }
 
