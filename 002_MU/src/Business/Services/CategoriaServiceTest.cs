@@ -1,6 +1,5 @@
 using Microsoft.Extensions.DependencyInjection;
 using MonitorIntegracaoECommerce.Business.Interfaces;
-using MonitorIntegracaoECommerce.Configuration;
 using MonitorIntegracaoECommerce.Enums;
 using MonitorIntegracaoECommerce.Infrastructure.Ideris;
 using MonitorIntegracaoECommerce.Infrastructure.MU;
@@ -16,9 +15,7 @@ namespace MonitorIntegracaoECommerce.Test.Business.Services
         public void BuscarCategorias()
         {
             // Arrange: cenário CAT do stubs/seed.json (55 categorias no Ideris, duas páginas de 50)
-            var services = new ServiceCollection();
-            DependencyInjectionConfig.ResolveDependencies(services);
-            var provider = services.BuildServiceProvider();
+            var provider = ServicosDoPrograma.Iniciar();
 
             var categoriaService = provider.GetRequiredService<ICategoriaService>();
             PlataformaIntegradorECommerce? finalizada = null;

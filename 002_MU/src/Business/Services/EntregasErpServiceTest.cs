@@ -1,6 +1,5 @@
 using Microsoft.Extensions.DependencyInjection;
 using MonitorIntegracaoECommerce.Business.Interfaces;
-using MonitorIntegracaoECommerce.Configuration;
 using MonitorIntegracaoECommerce.Enums;
 using MonitorIntegracaoECommerce.Infrastructure.Ideris;
 using MonitorIntegracaoECommerce.Infrastructure.MU;
@@ -17,13 +16,7 @@ namespace MonitorIntegracaoECommerce.Test.Business.Services
         {
             // Arrange: stubs/seed.json, registros "EntregasErpServiceTest": nota 6702601 do pedido EMU-ENTREGUE-6068101
             // (Ideris 'Faturado') e nota 6702602 do pedido de teste TESTE#6068102, ambas com entrega confirmada na expedição do ERP
-            var services = new ServiceCollection();
-            DependencyInjectionConfig.ResolveDependencies(services);
-            var provider = services.BuildServiceProvider();
-
-            var parametrizacaoService = provider.GetRequiredService<IParametrizacaoService>();
-            parametrizacaoService.GerarDicionarioDeParametros();
-            parametrizacaoService.GerarDicionarioStatusIntegradorIderis();
+            var provider = ServicosDoPrograma.Iniciar();
 
             var entregasErpService = provider.GetRequiredService<IEntregasErpService>();
             PlataformaIntegradorECommerce? finalizada = null;

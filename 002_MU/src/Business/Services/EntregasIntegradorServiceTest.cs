@@ -1,7 +1,6 @@
 using System.Linq;
 using Microsoft.Extensions.DependencyInjection;
 using MonitorIntegracaoECommerce.Business.Interfaces;
-using MonitorIntegracaoECommerce.Configuration;
 using MonitorIntegracaoECommerce.Enums;
 using MonitorIntegracaoECommerce.Infrastructure.Ideris;
 using MonitorIntegracaoECommerce.Infrastructure.MU;
@@ -18,13 +17,7 @@ namespace MonitorIntegracaoECommerce.Test.Business.Services
         {
             // Arrange: stubs/seed.json, registros "EntregasIntegradorServiceTest": pedidos faturados com nota não entregue,
             // 6066601 (nota 6699901) 'Entregue' no Ideris e 6066602 (nota 6699902) ainda 'Faturado' no Ideris
-            var services = new ServiceCollection();
-            DependencyInjectionConfig.ResolveDependencies(services);
-            var provider = services.BuildServiceProvider();
-
-            var parametrizacaoService = provider.GetRequiredService<IParametrizacaoService>();
-            parametrizacaoService.GerarDicionarioDeParametros();
-            parametrizacaoService.GerarDicionarioStatusIntegradorIderis();
+            var provider = ServicosDoPrograma.Iniciar();
 
             var entregasIntegradorService = provider.GetRequiredService<IEntregasIntegradorService>();
             PlataformaIntegradorECommerce? finalizada = null;

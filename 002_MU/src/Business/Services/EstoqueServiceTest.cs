@@ -1,7 +1,6 @@
 using System.Linq;
 using Microsoft.Extensions.DependencyInjection;
 using MonitorIntegracaoECommerce.Business.Interfaces;
-using MonitorIntegracaoECommerce.Configuration;
 using MonitorIntegracaoECommerce.Enums;
 using MonitorIntegracaoECommerce.Infrastructure.Ideris;
 using MonitorIntegracaoECommerce.Infrastructure.MU;
@@ -17,9 +16,7 @@ namespace MonitorIntegracaoECommerce.Test.Business.Services
         public void SincronizaEstoqueErpParaECommerce()
         {
             // Arrange: cenário EST do stubs/seed.json (31003, SKU que o Ideris recusa, vem antes de 49184)
-            var services = new ServiceCollection();
-            DependencyInjectionConfig.ResolveDependencies(services);
-            var provider = services.BuildServiceProvider();
+            var provider = ServicosDoPrograma.Iniciar();
 
             var estoqueService = provider.GetRequiredService<IEstoqueService>();
             PlataformaIntegradorECommerce? finalizada = null;

@@ -1,6 +1,5 @@
 using Microsoft.Extensions.DependencyInjection;
 using MonitorIntegracaoECommerce.Business.Interfaces;
-using MonitorIntegracaoECommerce.Configuration;
 using MonitorIntegracaoECommerce.Enums;
 using MonitorIntegracaoECommerce.Infrastructure.Ideris;
 using MonitorIntegracaoECommerce.Infrastructure.MU;
@@ -16,9 +15,7 @@ namespace MonitorIntegracaoECommerce.Test.Business.Services
         public void BuscarMarcas()
         {
             // Arrange: cenário MAR do stubs/seed.json (Ideris 1 a 4; a 1 já está na MU)
-            var services = new ServiceCollection();
-            DependencyInjectionConfig.ResolveDependencies(services);
-            var provider = services.BuildServiceProvider();
+            var provider = ServicosDoPrograma.Iniciar();
 
             var marcaService = provider.GetRequiredService<IMarcaService>();
             PlataformaIntegradorECommerce? finalizada = null;

@@ -1,7 +1,6 @@
 using System.Linq;
 using Microsoft.Extensions.DependencyInjection;
 using MonitorIntegracaoECommerce.Business.Interfaces;
-using MonitorIntegracaoECommerce.Configuration;
 using MonitorIntegracaoECommerce.Enums;
 using MonitorIntegracaoECommerce.Infrastructure.Ideris;
 using MonitorIntegracaoECommerce.Infrastructure.MU;
@@ -17,13 +16,7 @@ namespace MonitorIntegracaoECommerce.Test.Business.Services
         public void IntegrarPedidos()
         {
             // Arrange: cenário PED do stubs/seed.json
-            var services = new ServiceCollection();
-            DependencyInjectionConfig.ResolveDependencies(services);
-            var provider = services.BuildServiceProvider();
-
-            var parametrizacaoService = provider.GetRequiredService<IParametrizacaoService>();
-            parametrizacaoService.GerarDicionarioDeParametros();
-            parametrizacaoService.GerarDicionarioStatusIntegradorIderis();
+            var provider = ServicosDoPrograma.Iniciar();
 
             var pedidoService = provider.GetRequiredService<IPedidoService>();
             PlataformaIntegradorECommerce? finalizada = null;

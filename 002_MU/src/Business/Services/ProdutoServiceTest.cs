@@ -1,6 +1,5 @@
 using Microsoft.Extensions.DependencyInjection;
 using MonitorIntegracaoECommerce.Business.Interfaces;
-using MonitorIntegracaoECommerce.Configuration;
 using MonitorIntegracaoECommerce.Enums;
 using MonitorIntegracaoECommerce.Infrastructure.Ideris;
 using MonitorIntegracaoECommerce.Infrastructure.MU;
@@ -15,9 +14,7 @@ namespace MonitorIntegracaoECommerce.Test.Business.Services
         public void BuscarProdutosErpParaECommerce()
         {
             // Arrange
-            var services = new ServiceCollection();
-            DependencyInjectionConfig.ResolveDependencies(services);
-            var serviceProvider = services.BuildServiceProvider();
+            var serviceProvider = ServicosDoPrograma.Iniciar();
 
             var produtoService = serviceProvider.GetRequiredService<IProdutoService>();
             var iderisRepository = serviceProvider.GetRequiredService<IIderisRepository>();

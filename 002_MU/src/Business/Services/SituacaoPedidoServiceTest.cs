@@ -1,7 +1,6 @@
 using System.Linq;
 using Microsoft.Extensions.DependencyInjection;
 using MonitorIntegracaoECommerce.Business.Interfaces;
-using MonitorIntegracaoECommerce.Configuration;
 using MonitorIntegracaoECommerce.Enums;
 using MonitorIntegracaoECommerce.Infrastructure.Ideris;
 using MonitorIntegracaoECommerce.Infrastructure.MU;
@@ -17,13 +16,7 @@ namespace MonitorIntegracaoECommerce.Test.Business.Services
         public void IntegrarSituacaoPedidos()
         {
             // Arrange: cenário SPD do stubs/seed.json (6066427 faturado com a nota 6699806, 6066428 cancelado)
-            var services = new ServiceCollection();
-            DependencyInjectionConfig.ResolveDependencies(services);
-            var provider = services.BuildServiceProvider();
-
-            var parametrizacaoService = provider.GetRequiredService<IParametrizacaoService>();
-            parametrizacaoService.GerarDicionarioDeParametros();
-            parametrizacaoService.GerarDicionarioStatusIntegradorIderis();
+            var provider = ServicosDoPrograma.Iniciar();
 
             var situacaoPedidoService = provider.GetRequiredService<ISituacaoPedidoService>();
             PlataformaIntegradorECommerce? finalizada = null;
