@@ -74,6 +74,7 @@ public static class IderisApi
             var b = await Corpo(r);
             if (Pedido(I(b["orderId"])) is not { } p) return Erro(404, $"Pedido [{I(b["orderId"])}] não encontrado.");
             if (Status(I(b["statusId"])) == null) return Erro(400, $"Status [{I(b["statusId"])}] não existe.");
+            if (B(p["statusBloqueado"])) return Erro(400, $"Pedido [{I(b["orderId"])}] bloqueado no marketplace: o status não pode ser alterado.");
             p["statusId"] = I(b["statusId"]);
             return Resultado(new JsonObject { ["AtualizadoComSucesso"] = true });
         });

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Xml.Linq;
 using Microsoft.Extensions.DependencyInjection;
 using MonitorIntegracaoECommerce.Application;
@@ -154,6 +155,37 @@ namespace MonitorIntegracaoECommerce.Test
             {
                 if (original != null) File.WriteAllText(caminho, original);
                 else File.Delete(caminho);
+            }
+        }
+
+        [Fact]
+        public void XmlMonitorIntegracaoECommerceCorrompido()
+        {
+            // Arrange: o arquivo XML vazio (corrompido)
+            var services = new ServiceCollection();
+            DependencyInjectionConfig.ResolveDependencies(services);
+            XmlMonitorIntegracaoECommerce.SetLogger(services.BuildServiceProvider().GetRequiredService<ILogger>());
+
+            var caminho = XmlMonitorIntegracaoECommerce.CarregarCaminhoXML();
+            XmlMonitorIntegracaoECommerce.Check();
+            var original = File.ReadAllText(caminho);
+
+            try
+            {
+                File.WriteAllText(caminho, "");
+
+                // Act / Assert: leitura e gravação desistem depois das tentativas, com erro, em vez de repetir para sempre
+                var leituraEGravacao = Task.Run(() =>
+                {
+                    Assert.ThrowsAny<Exception>(() => XmlMonitorIntegracaoECommerce.GetLastExecution("Estoque[Ideris]"));
+                    Assert.ThrowsAny<Exception>(() => XmlMonitorIntegracaoECommerce.UpdateLastExecution("Estoque[Ideris]", DateTime.Now));
+                });
+                Assert.True(leituraEGravacao.Wait(TimeSpan.FromSeconds(60)), "A leitura do XML corrompido não terminou.");
+                leituraEGravacao.Wait();
+            }
+            finally
+            {
+                File.WriteAllText(caminho, original);
             }
         }
     }

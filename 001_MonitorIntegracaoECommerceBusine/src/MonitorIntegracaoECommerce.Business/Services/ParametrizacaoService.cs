@@ -121,7 +121,7 @@ namespace MonitorIntegracaoECommerce.Business.Services
                 string msgErro;
 
                 ResponseMuDto<IList<ParametroECommerceDto>> muResponsev2 = _muRepository.ObterParametroEcommerce(filtroParametrizacoesECommerceDto);
-                if (!muResponsev2.HasError)
+                if (!muResponsev2.HasError && muResponsev2.Data?.Count > 0)
                 {
                     msgErro = $"Erro ao obter parâmetro [{muResponsev2.Data[0].NomeParametro}]: {muResponse.Error.UserMessage}.";
                 }
@@ -139,7 +139,7 @@ namespace MonitorIntegracaoECommerce.Business.Services
                 string msgErro;
 
                 ResponseMuDto<IList<ParametroECommerceDto>> muResponseV2 = _muRepository.ObterParametroEcommerce(filtroParametrizacoesECommerceDto);
-                if (!muResponseV2.HasError)
+                if (!muResponseV2.HasError && muResponseV2.Data?.Count > 0)
                 {
                     msgErro = $"Parâmetro [{muResponseV2.Data[0].NomeParametro}] não encontrado no cadastro de plataforma.";
                 }
@@ -183,7 +183,7 @@ namespace MonitorIntegracaoECommerce.Business.Services
 
         public void VerificarDuplicidadeParametros(ParametrizacoesECommerceDto parametro1, ParametrizacoesECommerceDto parametro2)
         {
-            if (parametro1.Valor.Trim().ToUpper().Equals(parametro2.Valor.Trim().ToUpper()))
+            if (parametro1 != null && parametro2 != null && parametro1.Valor.Trim().ToUpper().Equals(parametro2.Valor.Trim().ToUpper()))
             {
                 MuLogErroSiteDto muLogErroSiteDto = new MuLogErroSiteDto()
                 {
@@ -212,7 +212,7 @@ namespace MonitorIntegracaoECommerce.Business.Services
             ResponseMuDto<IList<ParametroECommerceDto>> muResponse = _muRepository.ObterParametroEcommerce(filtroParametroECommerceDto);
             if (!muResponse.HasError)
             {
-                return muResponse.Data[0].NomeParametro;
+                return muResponse.Data?.Count > 0 ? muResponse.Data[0].NomeParametro : parametro;
             }
 
             throw new Exception(muResponse.Error.UserMessage + " | ChamadaAPI: " + muResponse.StringChamadaApi);

@@ -55,6 +55,7 @@ namespace MonitorIntegracaoECommerce.Business.Services
         {
             var dataFormatada = DateTime.Now.ToString("dd/MM/yyyy").Replace("/", "_");
 
+            _log?.Dispose();
             _log = new Serilog.LoggerConfiguration()
                  .WriteTo.File(
                  $"{TextHelper.ObterCaminhoLogs()}LogSituacaoPedido/{dataFormatada}.txt", 
@@ -146,7 +147,11 @@ namespace MonitorIntegracaoECommerce.Business.Services
             }
             catch(Exception ex)
             {
-                Serilog.Log.Error("Erro Ao Integrar Situação Pedidos API " + _iderisRepository.ObterNomePlataformaIntegracao() + ": " + ex.Message);
+                LogError("Erro Ao Integrar Situação Pedidos API " + _iderisRepository.ObterNomePlataformaIntegracao() + ": " + ex.Message);
+
+                mulogErro.MensagemErro = ex.Message;
+
+                _muRepository.GravarMuLogErroSite(mulogErro);
             }
 
             OnFinalizar(_iderisRepository.ObterPlataformaIntegracao());
@@ -235,7 +240,7 @@ namespace MonitorIntegracaoECommerce.Business.Services
             int id = 0;
             bool existe = false;
 
-            var status = _listaStatus.Where(s => s.Description.Trim().ToUpper() == nomeStatus).FirstOrDefault();
+            var status = _listaStatus.Where(s => s.Description.Trim().ToUpper() == nomeStatus?.Trim().ToUpper()).FirstOrDefault();
 
             if (status != null)
             {
@@ -386,7 +391,13 @@ namespace MonitorIntegracaoECommerce.Business.Services
                                     DataEncerramento = _muRepository.ObterDataHoraBancoDeDados().Data
                                 };
 
-                                _muRepository.AtualizarControleIntegracaoPedidoECommerce(controlePedido);
+                                var response = _muRepository.AtualizarControleIntegracaoPedidoECommerce(controlePedido);
+
+                                if (response.HasError)
+                                {
+                                    mulogErro.ComandoErro = response.StringChamadaApi;
+                                    throw new ExternalException(response.Error.UserMessage);
+                                }
 
                                 LogInfo("");
                                 LogInfo($"Controle Integração do pedido atualizado com sucesso na tabela PEDIDO_ECOMMERCE ! PedidoERP : {cancelado.NumeroPedido} | PedidoECommerce: {cancelado.NumeroPedidoECommerce}");
@@ -399,6 +410,23 @@ namespace MonitorIntegracaoECommerce.Business.Services
                         }
                         else
                         {
+                            var controlePedido = new AtualizarControleIntegracaoPedidoDto
+                            {
+                                OidPlataforma = _iderisRepository.ObterOidPlataforma(),
+                                NumeroPedidoERP = cancelado.NumeroPedido,
+                                NumeroPedidoIntegrador = cancelado.NumeroPedidoECommerce,
+                                StatusPedidoIntegrador = _statusPedidoCanceladoMU.Valor,
+                                DataEncerramento = _muRepository.ObterDataHoraBancoDeDados().Data
+                            };
+
+                            var response = _muRepository.AtualizarControleIntegracaoPedidoECommerce(controlePedido);
+
+                            if (response.HasError)
+                            {
+                                mulogErro.ComandoErro = response.StringChamadaApi;
+                                throw new ExternalException(response.Error.UserMessage);
+                            }
+
                             GravarMuLogPedidoSite(cancelado, mulogErro, _statusPedidoCanceladoMU.Valor, OperacaoIntegracaoECommerce.CAN);
 
                             LogInfo("");
@@ -417,7 +445,13 @@ namespace MonitorIntegracaoECommerce.Business.Services
                             DataEncerramento = _muRepository.ObterDataHoraBancoDeDados().Data
                         };
 
-                        _muRepository.AtualizarControleIntegracaoPedidoECommerce(controlePedido);
+                        var response = _muRepository.AtualizarControleIntegracaoPedidoECommerce(controlePedido);
+
+                        if (response.HasError)
+                        {
+                            mulogErro.ComandoErro = response.StringChamadaApi;
+                            throw new ExternalException(response.Error.UserMessage);
+                        }
 
                         GravarMuLogPedidoSite(cancelado, mulogErro, _statusPedidoCanceladoMU.Valor, OperacaoIntegracaoECommerce.CAN);
 
@@ -647,6 +681,13 @@ namespace MonitorIntegracaoECommerce.Business.Services
                     if (pedidoIderis != null)
                     {
                         pedido.MarketPlace = pedidoIderis.marketplaceName;
+                    }
+                    else
+                    {
+                        muLogErro.Operacao = OperacaoIntegracaoECommerce.CON.ToString();
+                        muLogErro.ComandoErro = "ObterPedidoPorCodigoECommerce";
+
+                        throw new ExternalException("Pedido não encontrado no integrador " + _iderisRepository.ObterNomePlataformaIntegracao() + ". Pedido: " + pedido.NumeroPedidoECommerce + ".");
                     }
 
                     LogInfo("Comparando status do pedido na tabela PEDIDO_ECOMMERCE e no Integrador: [Status Pedido_Ecommerce: " + pedido.StatusECommerce.ToUpper().Trim() 

@@ -176,6 +176,8 @@ namespace MonitorIntegracaoECommerce.ThreadManager
                 threadSituacaoPedidos.Thread.Join();
                 _log.Information("[Thread Join out] - threadSituacaoPedidos");
             }
+
+            _log.Dispose();
         }
 
         private ThreadMonitor ExecutarThreadService(Action funcaoServico, ThreadMonitor threadMonitor, TipoIntegracao tipoIntegracao)

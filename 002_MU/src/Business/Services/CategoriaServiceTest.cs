@@ -1,9 +1,14 @@
+using System.Collections.Generic;
+using AutoMapper;
 using Microsoft.Extensions.DependencyInjection;
 using MonitorIntegracaoECommerce.Business.Interfaces;
+using MonitorIntegracaoECommerce.Business.Services;
 using MonitorIntegracaoECommerce.Enums;
 using MonitorIntegracaoECommerce.Infrastructure.Ideris;
+using MonitorIntegracaoECommerce.Infrastructure.Ideris.DTO;
 using MonitorIntegracaoECommerce.Infrastructure.MU;
 using MonitorIntegracaoECommerce.Infrastructure.MU.DTO;
+using MonitorIntegracaoECommerce.Test.Infrastructure.Ideris;
 using Xunit;
 
 namespace MonitorIntegracaoECommerce.Test.Business.Services
@@ -50,6 +55,39 @@ namespace MonitorIntegracaoECommerce.Test.Business.Services
 
             Assert.Equal("Casa", Categoria(20).Descricao);
             Assert.Equal("Varas de pesca", SubCategoria(152).Descricao);
+        }
+
+        [Fact]
+        public void BuscarCategoriasComErroNaSegundaPagina()
+        {
+            // Arrange: a 1ª página traz só as categorias pai (as subcategorias viriam depois) e a 2ª página falha
+            var provider = ServicosDoPrograma.Iniciar();
+            var iderisRepository = provider.GetRequiredService<IIderisRepository>();
+            var muRepository = provider.GetRequiredService<IMURepository>();
+
+            var ideris = IderisRepositoryInterceptado.Criar(iderisRepository, (metodo, argumentos) =>
+            {
+                if (metodo != nameof(IIderisRepository.ObterListaCategorias))
+                    return null;
+
+                if ((int)argumentos[0] > 0)
+                    return new ResultadoOperacao<ResultadoOperacaoIderis<List<CategoriaIderisDto>>> { Status = StatusOperacao.ERRO, Erro = new ErroOperacao { Mensagem = "Serviço indisponível." } };
+
+                var primeiraPagina = iderisRepository.ObterListaCategorias();
+                primeiraPagina.Resultado.ObjetoRetorno.RemoveAll(c => c.IdCategoriaPai != null);
+                return primeiraPagina;
+            });
+
+            var categoriaService = new CategoriaService(provider.GetRequiredService<IMapper>(), muRepository, ideris);
+            categoriaService.OnFinalizar += plataforma => { };
+
+            // Act
+            categoriaService.BuscarCategorias();
+
+            // Assert: com a lista incompleta nada é tratado; a categoria 10 não vira subcategoria
+            var filtro = new FiltroCategoriaDto { Codigo = 10, OidPlataforma = iderisRepository.ObterOidPlataforma() };
+            Assert.NotNull(muRepository.ObterCategoriaPorCodigoIdIderis(filtro).Data);
+            Assert.Null(muRepository.ObterSubCategoriaPorCodigoIdIderis(filtro).Data);
         }
     }
 }

@@ -45,7 +45,7 @@ namespace MonitorIntegracaoECommerce.Test.Business.Services
             Assert.DoesNotContain("49184", codigosPendentes);
 
             // 31003: recusado pelo Ideris, continua pendente na MU
-            Assert.Equal(StatusOperacao.ERRO, iderisRepository.ObterProdutoIntegradorPorSku("PRD RECUSADO 003").Status);
+            Assert.Null(iderisRepository.ObterProdutoIntegradorPorSku("PRD RECUSADO 003").Resultado);
             Assert.Contains("31003", codigosPendentes);
         }
     }

@@ -54,6 +54,16 @@ namespace MonitorIntegracaoECommerce.Test.Business.Services
                 NumeroPedidoIntegrador = "PED-PRODUTO-DESCONHECIDO-002"
             }).Data.HasEntities);
             Assert.Equal("Pago", iderisRepository.ObterPedidoPorCodigoECommerce("PED-PRODUTO-DESCONHECIDO-002").Resultado.ObjetoRetorno.statusDescription);
+
+            // Carrinho CARRINHO-003: um só pedido ERP; o Ideris recusa o status do 9021 e o 9022 tem controle mesmo assim
+            var pedidosErpCarrinho = new[] { "PED-CARRINHO-003A", "PED-CARRINHO-003B" }.Select(codigo => muRepository.ObterControleIntegracaoPedidoECommerce(new FiltroControleIntegracaoPedidoECommerceDto
+            {
+                OidPlataforma = 39598,
+                NumeroPedidoIntegrador = codigo
+            }).Data.Entities.Single().NumeroPedidoErp).ToList();
+            Assert.Equal(pedidosErpCarrinho[0], pedidosErpCarrinho[1]);
+            Assert.Equal("Pago", iderisRepository.ObterPedidoPorCodigoECommerce("PED-CARRINHO-003A").Resultado.ObjetoRetorno.statusDescription);
+            Assert.Equal("Importado", iderisRepository.ObterPedidoPorCodigoECommerce("PED-CARRINHO-003B").Resultado.ObjetoRetorno.statusDescription);
         }
     }
 }

@@ -1,9 +1,14 @@
+using System.Collections.Generic;
+using AutoMapper;
 using Microsoft.Extensions.DependencyInjection;
 using MonitorIntegracaoECommerce.Business.Interfaces;
+using MonitorIntegracaoECommerce.Business.Services;
 using MonitorIntegracaoECommerce.Enums;
 using MonitorIntegracaoECommerce.Infrastructure.Ideris;
+using MonitorIntegracaoECommerce.Infrastructure.Ideris.DTO;
 using MonitorIntegracaoECommerce.Infrastructure.MU;
 using MonitorIntegracaoECommerce.Infrastructure.MU.DTO;
+using MonitorIntegracaoECommerce.Test.Infrastructure.Ideris;
 using Xunit;
 
 namespace MonitorIntegracaoECommerce.Test.Business.Services
@@ -42,7 +47,37 @@ namespace MonitorIntegracaoECommerce.Test.Business.Services
             }
 
             Assert.Equal(99, iderisRepository.ObterProdutoIntegradorPorSku("987456").Resultado.ObjetoRetorno.Id);
-            Assert.Equal(StatusOperacao.ERRO, iderisRepository.ObterProdutoIntegradorPorSku("PRD RECUSADO 003").Status);
+            Assert.Equal(StatusOperacao.SUCESSO, iderisRepository.ObterProdutoIntegradorPorSku("PRD RECUSADO 003").Status);
+            Assert.Null(iderisRepository.ObterProdutoIntegradorPorSku("PRD RECUSADO 003").Resultado);
+        }
+
+        [Fact]
+        public void BuscarProdutosComErroNaConsultaDeSku()
+        {
+            // Arrange: a consulta de SKU no Ideris falha; isso não é "SKU não cadastrado"
+            var provider = ServicosDoPrograma.Iniciar();
+            var cadastrados = new List<string>();
+
+            var ideris = IderisRepositoryInterceptado.Criar(provider.GetRequiredService<IIderisRepository>(), (metodo, argumentos) =>
+            {
+                if (metodo == nameof(IIderisRepository.GravarProdutoECommerce))
+                    cadastrados.Add(((ProdutoReturnDto)argumentos[0]).Sku);
+
+                return metodo == nameof(IIderisRepository.ObterProdutoIntegradorPorSku)
+                    ? new ResultadoOperacao<ResultadoOperacaoIderis<ProdutoIderisSimplesDto>> { Status = StatusOperacao.ERRO, Erro = new ErroOperacao { Mensagem = "Serviço indisponível." } }
+                    : null;
+            });
+
+            var produtoService = new ProdutoService(provider.GetRequiredService<IMapper>(), provider.GetRequiredService<IMURepository>(), ideris);
+            bool? sucesso = null;
+            produtoService.OnFinalizar += (plataforma, sucessoExecucao, data) => sucesso = sucessoExecucao;
+
+            // Act
+            produtoService.BuscarProdutosErpParaECommerce();
+
+            // Assert: nenhum SKU é cadastrado de novo no Ideris
+            Assert.False(sucesso);
+            Assert.Empty(cadastrados);
         }
     }
 }

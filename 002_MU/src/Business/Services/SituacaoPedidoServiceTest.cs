@@ -3,6 +3,7 @@ using Microsoft.Extensions.DependencyInjection;
 using MonitorIntegracaoECommerce.Business.Interfaces;
 using MonitorIntegracaoECommerce.Enums;
 using MonitorIntegracaoECommerce.Infrastructure.Ideris;
+using MonitorIntegracaoECommerce.Infrastructure.Ideris.DTO;
 using MonitorIntegracaoECommerce.Infrastructure.MU;
 using MonitorIntegracaoECommerce.Infrastructure.MU.DTO;
 using Xunit;
@@ -51,9 +52,21 @@ namespace MonitorIntegracaoECommerce.Test.Business.Services
             Assert.Equal("CANCELADO", Controle("SPD-CANCELADO-6066428").StatusPedidoIntegrador);
             Assert.NotNull(Controle("SPD-CANCELADO-6066428").DataEncerramento);
 
+            // Cancelado que já está 'Cancelado' no Ideris: o controle também é encerrado
+            Assert.NotNull(Controle("SPD-CANCELADO-JA-6066429").DataEncerramento);
+
             var naoEncerrados = muRepository.ObterPedidosNaoEncerrados(new FiltroMuDto { OidPlataforma = oidPlataforma });
             Assert.False(naoEncerrados.HasError);
-            Assert.DoesNotContain(naoEncerrados.Data, p => p.NumeroPedido == 6066427 || p.NumeroPedido == 6066428);
+            Assert.DoesNotContain(naoEncerrados.Data, p => p.NumeroPedido == 6066427 || p.NumeroPedido == 6066428 || p.NumeroPedido == 6066429);
+        }
+
+        [Fact]
+        public void ConsultarNotaComApiIderisForaDoAr()
+        {
+            // Só o 404 quer dizer "nota ainda não enviada"; a API Ideris inacessível é erro (nada escuta na porta 1)
+            var retornoNota = new IderisHttpClient().GetAsync<NotaFiscalIderisDto>("http://127.0.0.1:1/order/9003/invoice", null, null, true).Result;
+
+            Assert.Equal(StatusOperacao.ERRO, retornoNota.Status);
         }
     }
 }

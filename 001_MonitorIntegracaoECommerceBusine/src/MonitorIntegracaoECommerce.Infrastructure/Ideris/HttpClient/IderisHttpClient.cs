@@ -3,6 +3,7 @@ using MonitorIntegracaoECommerce.Helpers;
 using MonitorIntegracaoECommerce.Infrastructure.Ideris.DTO;
 using Serilog.Core;
 using System;
+using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Threading.Tasks;
@@ -47,8 +48,9 @@ namespace MonitorIntegracaoECommerce.Infrastructure.Ideris
                     }
                 };
             }
-            catch (HttpRequestException) when (naoDeserializar)
+            catch (HttpRequestException ex) when (naoDeserializar && HttpStatusCode.NotFound.Equals(ex.Data["StatusCode"]))
             {
+                // 404: o recurso ainda não existe no Ideris (ex.: nota fiscal não enviada); outras falhas são erro.
                 return new ResultadoOperacao<ResultadoOperacaoIderis<R>> { Status = StatusOperacao.SUCESSO };
             }
             catch (Exception ex)

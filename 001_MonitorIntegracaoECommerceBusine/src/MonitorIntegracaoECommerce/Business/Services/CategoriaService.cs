@@ -30,6 +30,7 @@ namespace MonitorIntegracaoECommerce.Business.Services
         {
             var strDatePath = DateTime.Now.ToString("dd/MM/yyyy").Replace("/", "_");
 
+            _log?.Dispose();
             _log = new LoggerConfiguration()
                     .WriteTo.File(TextHelper.ObterCaminhoLogs() + "LogCategoria/" + strDatePath + ".txt",
                         outputTemplate: "{Timestamp:yyyy-MM-dd HH:mm:ss.fff zzz} [{Level:u3}] {Message:lj}{NewLine}{Exception}",
@@ -79,7 +80,8 @@ namespace MonitorIntegracaoECommerce.Business.Services
                     {
                         if (resultListaCategorias.Status == StatusOperacao.ERRO)
                         {
-                            LogError($"Erro ao obter CATEGORIAS API Ideris: [{resultListaCategorias.Erro?.Mensagem}].");
+                            // Sem a lista completa, categorias cujas subcategorias faltam seriam tratadas como subcategorias.
+                            throw new Exception($"Erro ao obter CATEGORIAS API Ideris: [{resultListaCategorias.Erro?.Mensagem}].");
                         }
 
                         break;

@@ -49,6 +49,7 @@ namespace MonitorIntegracaoECommerce.Business.Services
         {
             string Data_Arquivo = DateTime.Now.ToString("dd/MM/yyyy").Replace("/", "_");
 
+            _log?.Dispose();
             _log = new LoggerConfiguration()
                 .WriteTo.File(TextHelper.ObterCaminhoLogs() + "LogEntregasConfirmadasExpedicao/" + Data_Arquivo + ".txt", LogEventLevel.Verbose, "{Timestamp:yyyy-MM-dd HH:mm:ss.fff zzz} [{Level:u3}] {Message:lj}{NewLine}{Exception}", null, 1073741824, null, false, true, null, RollingInterval.Infinite, false, 31, null, null)
                 .CreateLogger();
@@ -96,6 +97,8 @@ namespace MonitorIntegracaoECommerce.Business.Services
                     {
                         try
                         {
+                            muLogErro.Codigo = item.NumeroPedidoIntegrador;
+                            muLogErro.ComandoErro = "IntegrarEntregasErpParaIntegrador";
                             LogInfo("");
 
                             if ((!item.NumeroPedidoIntegrador.Contains("TESTE#")))
@@ -142,7 +145,9 @@ namespace MonitorIntegracaoECommerce.Business.Services
                             {
                                 Source = $"MonitorIntegracaoECommerce.EntregasConfirmadasExpedicao"
                             };
-                            LogError(exception.Message);
+                            LogError(exception.Message + ": " + ex.Message);
+                            muLogErro.MensagemErro = exception.Message + ": " + ex.Message;
+                            _muRepository.GravarMuLogErroSite(muLogErro);
                         }
 
                     }
@@ -163,7 +168,7 @@ namespace MonitorIntegracaoECommerce.Business.Services
                 {
                     Source = "MonitorIntegracaoECommerce.EntregasConfirmadasExpedicao"
                 };
-                Serilog.Log.Error(exception.Message);
+                LogError(exception.Message + ": " + ex.Message);
             }
 
             OnFinalizar(_iderisRepository.ObterPlataformaIntegracao());

@@ -48,6 +48,7 @@ namespace MonitorIntegracaoECommerce.Business.Services
         {
             var data = DateTime.Now.ToString("dd/MM/yyyy").Replace("/", "_");
             var caminho = $"{TextHelper.ObterCaminhoLogs()}LogEntregasConfirmadasIntegrador/{data}.txt";
+            _log?.Dispose();
             _log = new LoggerConfiguration()
                 .WriteTo.File(caminho, outputTemplate: "{Timestamp:yyyy-MM-dd HH:mm:ss.fff zzz} [{Level:u3}] {Message:lj}{NewLine}{Exception}", shared: true)
                 .CreateLogger();

@@ -27,6 +27,7 @@ namespace MonitorIntegracaoECommerce.Business.Services
         {
             var dataLog = DateTime.Now.ToString("dd/MM/yyyy").Replace("/", "_");
 
+            _log?.Dispose();
             _log = new LoggerConfiguration()
                 .WriteTo.File($"{TextHelper.ObterCaminhoLogs()}LogEstoque/{dataLog}.txt",
                                outputTemplate: "{Timestamp:yyyy-MM-dd HH:mm:ss.fff zzz} [{Level:u3}] {Message:lj}{NewLine}{Exception}",

@@ -41,6 +41,7 @@ namespace MonitorIntegracaoECommerce.Business.Services
         {
             var dataLog = DateTime.Now.ToString("dd/MM/yyyy").Replace("/", "_");
 
+            _log?.Dispose();
             _log = new LoggerConfiguration()
                 .WriteTo.File($"{TextHelper.ObterCaminhoLogs()}LogPedido/{dataLog}.txt",
                                fileSizeLimitBytes: 1_073_741_824,
@@ -209,18 +210,31 @@ namespace MonitorIntegracaoECommerce.Business.Services
 
             LiberarPendencias(numeroPedidoErp, muLogErro);
 
+            // O pedido ERP já foi gravado: a falha de um pedido do carrinho não deixa os demais sem controle de integração.
             foreach (var detalhe in detalhes)
             {
-                GravarControleIntegracao(detalhe, pedidoErp, numeroPedidoErp, muLogErro);
-
-                GravarMuLogPedidoSite(detalhe, numeroPedidoErp, muLogErro);
-
-                if (_atualizarStatus && !pedidoTeste)
+                try
                 {
-                    AtualizarStatusPedidoNoIntegrador(detalhe, muLogErro);
-                }
+                    GravarControleIntegracao(detalhe, pedidoErp, numeroPedidoErp, muLogErro);
 
-                LogInfo($"Pedido [{detalhe.code}] importado com sucesso. PedidoERP: {numeroPedidoErp}");
+                    GravarMuLogPedidoSite(detalhe, numeroPedidoErp, muLogErro);
+
+                    if (_atualizarStatus && !pedidoTeste)
+                    {
+                        AtualizarStatusPedidoNoIntegrador(detalhe, muLogErro);
+                    }
+
+                    LogInfo($"Pedido [{detalhe.code}] importado com sucesso. PedidoERP: {numeroPedidoErp}");
+                }
+                catch (Exception ex)
+                {
+                    LogError($"Erro ao importar pedido [{detalhe.code}]: {ex.Message}");
+
+                    muLogErro.Codigo = detalhe.code;
+                    muLogErro.MensagemErro = ex.Message;
+
+                    _muRepository.GravarMuLogErroSite(muLogErro);
+                }
             }
         }
 

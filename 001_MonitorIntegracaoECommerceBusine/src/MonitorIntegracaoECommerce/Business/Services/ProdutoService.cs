@@ -27,6 +27,7 @@ namespace MonitorIntegracaoECommerce.Business.Services
         {
             var dataLog = DateTime.Now.ToString("dd/MM/yyyy").Replace("/", "_");
 
+            _log?.Dispose();
             _log = new LoggerConfiguration()
                 .WriteTo.File($"{TextHelper.ObterCaminhoLogs()}LogProduto/{dataLog}.txt",
                                outputTemplate: "{Timestamp:yyyy-MM-dd HH:mm:ss.fff zzz} [{Level:u3}] {Message:lj}{NewLine}{Exception}",
@@ -110,7 +111,12 @@ namespace MonitorIntegracaoECommerce.Business.Services
                 var produto = _mapper.Map<ProdutoReturnDto>(item);
 
                 var respostaProdutoIderis = _iderisRepository.ObterProdutoIntegradorPorSku(produto.Sku, GetLogger());
-                var produtoIderis = respostaProdutoIderis.Status == StatusOperacao.SUCESSO ? respostaProdutoIderis.Resultado?.ObjetoRetorno : null;
+                if (respostaProdutoIderis.Status == StatusOperacao.ERRO)
+                {
+                    throw new Exception($"Erro ao consultar SKU na API Ideris: {respostaProdutoIderis.Erro?.Mensagem}");
+                }
+
+                var produtoIderis = respostaProdutoIderis.Resultado?.ObjetoRetorno;
                 ResultadoOperacao<ResultadoOperacaoIderis<int>> respostaProduto;
 
                 if (produtoIderis != null)

@@ -453,6 +453,7 @@ namespace MonitorIntegracaoECommerce.Infrastructure.Ideris
                         }
 
                         ObterTokenApi();
+                        authHeader = new AuthenticationHeaderValue(_token.Token);
                         iderisResult = JsonHttpClient.PostAsync<T, IderisResultDto<List<R>>>(new Uri(endPoint), data, "application/json", authHeader, null, log).Result;
 
                         return true;
@@ -562,6 +563,7 @@ namespace MonitorIntegracaoECommerce.Infrastructure.Ideris
                     {
 
                         ObterTokenApi();
+                        authHeader = new AuthenticationHeaderValue(_token.Token);
                         var iderisResult = JsonHttpClient.PostAsyncNoEnsure<T>(new Uri(endPoint), data, "application/json", authHeader, log).Result;
 
                         return true;
@@ -625,6 +627,7 @@ namespace MonitorIntegracaoECommerce.Infrastructure.Ideris
                         }
 
                         ObterTokenApi();
+                        authHeader = new AuthenticationHeaderValue(_token.Token);
                         try
                         {
                             //Refazemos a operação
@@ -735,13 +738,13 @@ namespace MonitorIntegracaoECommerce.Infrastructure.Ideris
         }
         public ResultadoOperacao<ResultadoOperacaoIderis<ProdutoIderisSimplesDto>> ObterProdutoIntegradorPorSku(string sku, Logger log = null)
         {
-            string url = GetUrlBaseIderis() + "/sku/code/" + sku;
+            string url = GetUrlBaseIderis() + "/sku/code/" + Uri.EscapeDataString(sku);
 
-            return new IderisHttpClient().GetAsync<ProdutoIderisSimplesDto>(url, GetAuthorizationHeader(), log).Result;
+            return new IderisHttpClient().GetAsync<ProdutoIderisSimplesDto>(url, GetAuthorizationHeader(), log, true).Result;
         }
         public ResultadoOperacao<ResultadoOperacaoIderis<List<ProdutoIderisDto>>> ObterModeloAnuncioPorSku(string sku, Logger log = null)
         {
-            string url = GetUrlBaseIderis() + "/listingModel/search?sku=" + sku;
+            string url = GetUrlBaseIderis() + "/listingModel/search?sku=" + Uri.EscapeDataString(sku);
 
             return new IderisHttpClient().GetAsync<List<ProdutoIderisDto>>(url, GetAuthorizationHeader(), log).Result;
         }
@@ -865,7 +868,13 @@ namespace MonitorIntegracaoECommerce.Infrastructure.Ideris
 
             ResultadoOperacao<ResultadoOperacaoIderis<List<PedidoIderisDto>>> listaPedidos = new IderisHttpClient().GetAsync<List<PedidoIderisDto>>(url, GetAuthorizationHeader(), log).Result;;
 
-            string pedidoId = listaPedidos.Resultado.ObjetoRetorno.FirstOrDefault()?.Id.ToString();
+            string pedidoId = listaPedidos.Resultado?.ObjetoRetorno?.FirstOrDefault()?.Id.ToString();
+
+            if (pedidoId == null)
+            {
+                // Pedido não encontrado (ou busca com erro): sem ObjetoRetorno, sem chamar /order/ sem id.
+                return new ResultadoOperacao<ResultadoOperacaoIderis<PedidoDetalhadoIderisDto>> { Status = listaPedidos.Status, Erro = listaPedidos.Erro, Resultado = new ResultadoOperacaoIderis<PedidoDetalhadoIderisDto>() };
+            }
 
             string urlPedido = GetUrlBaseIderis() + $"/order/{pedidoId}";
 
@@ -878,7 +887,7 @@ namespace MonitorIntegracaoECommerce.Infrastructure.Ideris
                 .SetQueryParam("offset", offset, NullValueHandling.Ignore)
                 .SetQueryParam("limit", 50, NullValueHandling.Ignore);
 
-            Log.Information("Obtendo lista de tipos de status para o pedido. Aguarde...");
+            log?.Information("Obtendo lista de tipos de status para o pedido. Aguarde...");
 
             return new IderisHttpClient().GetAsync<List<StatusPedidoIderisDto>>(url, GetAuthorizationHeader(), log).Result;
         }
@@ -989,7 +998,7 @@ namespace MonitorIntegracaoECommerce.Infrastructure.Ideris
                 .SetQueryParam("offset", offset, NullValueHandling.Ignore)
                 .SetQueryParam("limit", 50, NullValueHandling.Ignore);
 
-            Log.Information("Obtendo lista de Departamentos API Ideris. Aguarde...");
+            log?.Information("Obtendo lista de Departamentos API Ideris. Aguarde...");
 
             return new IderisHttpClient().GetAsync<List<DepartamentoIderisDto>>(url, GetAuthorizationHeader(), log).Result;
         }

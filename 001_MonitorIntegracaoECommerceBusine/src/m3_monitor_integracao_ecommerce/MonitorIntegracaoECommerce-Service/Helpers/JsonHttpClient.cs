@@ -139,7 +139,9 @@ namespace MonitorIntegracaoECommerce.Helpers
                 if (!resposta.IsSuccessStatusCode)
                 {
                     log?.Error($"[API {api}] [{metodo}] {uri} - {(int)resposta.StatusCode}: {json}");
-                    throw new HttpRequestException(json);
+                    var erro = new HttpRequestException(json);
+                    erro.Data["StatusCode"] = resposta.StatusCode;
+                    throw erro;
                 }
 
                 return json;

@@ -6,6 +6,7 @@ using System.Configuration;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Xml;
 using System.Xml.Linq;
 
@@ -15,6 +16,9 @@ namespace MonitorIntegracaoECommerce.Helpers
     {
         static readonly string xmlPath = CarregarCaminhoXML();
         static object thisLock = new object();
+        // Arquivo bloqueado por outro processo: novas tentativas com intervalo; corrompido ou vazio: o erro sobe depois delas.
+        const int MaximoTentativas = 5;
+        const int IntervaloTentativasMs = 1000;
         private static ILogger _logger;
         private static readonly List<string> CamposXML = new() { "Nome", "Habilitado", "Tempo", "UltimaExecucao", "UltimaExecucaoComSucesso", "UUID" };
 
@@ -208,6 +212,7 @@ namespace MonitorIntegracaoECommerce.Helpers
                 Create();
             }
 
+            var tentativas = 0;
             while (true)
             {
                 try
@@ -221,6 +226,8 @@ namespace MonitorIntegracaoECommerce.Helpers
                 catch (Exception ex)
                 {
                     _logger.Error($"[{nome}] - Erro ao obter ultima execução: [{ex.Message}]");
+                    if (++tentativas >= MaximoTentativas) throw;
+                    Thread.Sleep(IntervaloTentativasMs);
                 }
             }
         }
@@ -232,6 +239,7 @@ namespace MonitorIntegracaoECommerce.Helpers
                 Create();
             }
 
+            var tentativas = 0;
             while (true)
             {
                 try
@@ -245,6 +253,8 @@ namespace MonitorIntegracaoECommerce.Helpers
                 catch (Exception ex)
                 {
                     _logger.Error($"[{nome}] - Erro ao obter ultima UUID: [{ex.Message}]");
+                    if (++tentativas >= MaximoTentativas) throw;
+                    Thread.Sleep(IntervaloTentativasMs);
                 }
             }
         }
@@ -256,6 +266,7 @@ namespace MonitorIntegracaoECommerce.Helpers
                 Create();
             }
 
+            var tentativas = 0;
             while (true)
             {
                 try
@@ -283,6 +294,8 @@ namespace MonitorIntegracaoECommerce.Helpers
                 catch (Exception ex)
                 {
                     _logger.Error($"[{nome}] - Erro ao obter ultima execução com sucesso: [{ex.Message}]");
+                    if (++tentativas >= MaximoTentativas) throw;
+                    Thread.Sleep(IntervaloTentativasMs);
                 }
             }
         }
@@ -295,6 +308,7 @@ namespace MonitorIntegracaoECommerce.Helpers
                 Create();
             }
 
+            var tentativas = 0;
             while (!saved)
             {
                 try
@@ -311,6 +325,8 @@ namespace MonitorIntegracaoECommerce.Helpers
                 catch (Exception ex)
                 {
                     _logger.Error($"[{nome}] - Erro ao atualizar ultima execução: [{ex.Message}]");
+                    if (++tentativas >= MaximoTentativas) throw;
+                    Thread.Sleep(IntervaloTentativasMs);
                 }
             }
         }
@@ -323,6 +339,7 @@ namespace MonitorIntegracaoECommerce.Helpers
                 Create();
             }
 
+            var tentativas = 0;
             while (!saved)
             {
                 try
@@ -339,6 +356,8 @@ namespace MonitorIntegracaoECommerce.Helpers
                 catch (Exception ex)
                 {
                     _logger.Error($"[{nome}] - Erro ao atualizar UUID: [{ex.Message}]");
+                    if (++tentativas >= MaximoTentativas) throw;
+                    Thread.Sleep(IntervaloTentativasMs);
                 }
             }
         }
@@ -351,6 +370,7 @@ namespace MonitorIntegracaoECommerce.Helpers
                 Create();
             }
 
+            var tentativas = 0;
             while (!saved)
             {
                 try
@@ -358,7 +378,7 @@ namespace MonitorIntegracaoECommerce.Helpers
                     lock (thisLock)
                     {
                         var integracoes = CarregarArquivoXml();
-                        integracoes.Elements().FirstOrDefault(x => x.Attribute("Nome")?.Value.Equals(nome) == true)?.Attribute("UltimaExecucaoComSucesso")?.SetValue(ultimaExecucaoComSucesso.ToString("yyyy-MM-dd HH:mm:ss"));
+                        integracoes.Elements().FirstOrDefault(x => x.Attribute("Nome")?.Value.Equals(nome) == true)?.Attribute("UltimaExecucaoComSucesso")?.SetValue(ultimaExecucaoComSucesso.ToString("yyyy-MM-dd HH:mm:ss.fff"));
                         integracoes.Save(xmlPath);
 
                         saved = true;
@@ -367,6 +387,8 @@ namespace MonitorIntegracaoECommerce.Helpers
                 catch (Exception ex)
                 {
                     _logger.Error($"[{nome}] - Erro ao atualizar ultima execução com sucesso: [{ex.Message}]");
+                    if (++tentativas >= MaximoTentativas) throw;
+                    Thread.Sleep(IntervaloTentativasMs);
                 }
             }
         }
