@@ -16,6 +16,7 @@ using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 using NullValueHandling = Flurl.NullValueHandling;
 
 namespace MonitorIntegracaoECommerce.Infrastructure.Ideris
@@ -713,7 +714,7 @@ namespace MonitorIntegracaoECommerce.Infrastructure.Ideris
 
             return result;
         }
-        public async void GerarCategoriasTeste()
+        public async Task GerarCategoriasTeste()
         {
             var authHeader = new AuthenticationHeaderValue(_token.Token);
 
@@ -732,7 +733,7 @@ namespace MonitorIntegracaoECommerce.Infrastructure.Ideris
                 if (qtdInserida == 10)
                 {
                     qtdInserida = 0;
-                    System.Threading.Thread.Sleep(1000 * 60);
+                    await Task.Delay(1000 * 60);
                 }
             }
         }

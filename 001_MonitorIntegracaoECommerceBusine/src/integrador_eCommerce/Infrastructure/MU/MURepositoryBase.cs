@@ -132,7 +132,7 @@ namespace MonitorIntegracaoECommerce.Infrastructure.MU
                             ObterTokenApi();
 
                             muResult = JsonHttpClient
-                                .GetAsync<R>(new Uri(_urlBaseApiMu + endPoint + "?token=" + _token.Token + JsonHttpClient.ToQueryString(filtros, true)))
+                                .GetAsync<R>(new Uri((usarApiMu ? _urlBaseApiMu + endPoint + "?token=" + _token.Token : _urlBaseApiEnterpriseMu + endPoint) + JsonHttpClient.ToQueryString(filtros, true)))
                                 .Result;
 
                             return true;
