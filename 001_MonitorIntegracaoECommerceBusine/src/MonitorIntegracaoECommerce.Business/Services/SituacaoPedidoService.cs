@@ -382,22 +382,7 @@ namespace MonitorIntegracaoECommerce.Business.Services
 
                                 GravarMuLogPedidoSite(cancelado, mulogErro, _statusPedidoCanceladoMU.Valor, OperacaoIntegracaoECommerce.A);
 
-                                var controlePedido = new AtualizarControleIntegracaoPedidoDto
-                                {
-                                    OidPlataforma = _iderisRepository.ObterOidPlataforma(),
-                                    NumeroPedidoERP = cancelado.NumeroPedido,
-                                    NumeroPedidoIntegrador = cancelado.NumeroPedidoECommerce,
-                                    StatusPedidoIntegrador = _statusPedidoCanceladoMU.Valor,
-                                    DataEncerramento = _muRepository.ObterDataHoraBancoDeDados().Data
-                                };
-
-                                var response = _muRepository.AtualizarControleIntegracaoPedidoECommerce(controlePedido);
-
-                                if (response.HasError)
-                                {
-                                    mulogErro.ComandoErro = response.StringChamadaApi;
-                                    throw new ExternalException(response.Error.UserMessage);
-                                }
+                                EncerrarControlePedidoCancelado(cancelado, mulogErro);
 
                                 LogInfo("");
                                 LogInfo($"Controle Integração do pedido atualizado com sucesso na tabela PEDIDO_ECOMMERCE ! PedidoERP : {cancelado.NumeroPedido} | PedidoECommerce: {cancelado.NumeroPedidoECommerce}");
@@ -410,22 +395,7 @@ namespace MonitorIntegracaoECommerce.Business.Services
                         }
                         else
                         {
-                            var controlePedido = new AtualizarControleIntegracaoPedidoDto
-                            {
-                                OidPlataforma = _iderisRepository.ObterOidPlataforma(),
-                                NumeroPedidoERP = cancelado.NumeroPedido,
-                                NumeroPedidoIntegrador = cancelado.NumeroPedidoECommerce,
-                                StatusPedidoIntegrador = _statusPedidoCanceladoMU.Valor,
-                                DataEncerramento = _muRepository.ObterDataHoraBancoDeDados().Data
-                            };
-
-                            var response = _muRepository.AtualizarControleIntegracaoPedidoECommerce(controlePedido);
-
-                            if (response.HasError)
-                            {
-                                mulogErro.ComandoErro = response.StringChamadaApi;
-                                throw new ExternalException(response.Error.UserMessage);
-                            }
+                            EncerrarControlePedidoCancelado(cancelado, mulogErro);
 
                             GravarMuLogPedidoSite(cancelado, mulogErro, _statusPedidoCanceladoMU.Valor, OperacaoIntegracaoECommerce.CAN);
 
@@ -436,22 +406,7 @@ namespace MonitorIntegracaoECommerce.Business.Services
                     {
                         LogInfo("");
                         
-                        var controlePedido = new AtualizarControleIntegracaoPedidoDto
-                        {
-                            OidPlataforma = _iderisRepository.ObterOidPlataforma(),
-                            NumeroPedidoERP = cancelado.NumeroPedido,
-                            NumeroPedidoIntegrador = cancelado.NumeroPedidoECommerce,
-                            StatusPedidoIntegrador = _statusPedidoCanceladoMU.Valor,
-                            DataEncerramento = _muRepository.ObterDataHoraBancoDeDados().Data
-                        };
-
-                        var response = _muRepository.AtualizarControleIntegracaoPedidoECommerce(controlePedido);
-
-                        if (response.HasError)
-                        {
-                            mulogErro.ComandoErro = response.StringChamadaApi;
-                            throw new ExternalException(response.Error.UserMessage);
-                        }
+                        EncerrarControlePedidoCancelado(cancelado, mulogErro);
 
                         GravarMuLogPedidoSite(cancelado, mulogErro, _statusPedidoCanceladoMU.Valor, OperacaoIntegracaoECommerce.CAN);
 
@@ -482,6 +437,26 @@ namespace MonitorIntegracaoECommerce.Business.Services
                 
             }
             
+        }
+
+        private void EncerrarControlePedidoCancelado(PedidosNaoEncerradosDto cancelado, MuLogErroSiteDto mulogErro)
+        {
+            var controlePedido = new AtualizarControleIntegracaoPedidoDto
+            {
+                OidPlataforma = _iderisRepository.ObterOidPlataforma(),
+                NumeroPedidoERP = cancelado.NumeroPedido,
+                NumeroPedidoIntegrador = cancelado.NumeroPedidoECommerce,
+                StatusPedidoIntegrador = _statusPedidoCanceladoMU.Valor,
+                DataEncerramento = _muRepository.ObterDataHoraBancoDeDados().Data
+            };
+
+            var response = _muRepository.AtualizarControleIntegracaoPedidoECommerce(controlePedido);
+
+            if (response.HasError)
+            {
+                mulogErro.ComandoErro = response.StringChamadaApi;
+                throw new ExternalException(response.Error.UserMessage);
+            }
         }
 
         private void TratarPedidoFaturado(PedidosNaoEncerradosDto faturado, MuLogErroSiteDto muLogErro)
