@@ -4,8 +4,8 @@ using MonitorIntegracaoECommerce.Business.Interfaces;
 using MonitorIntegracaoECommerce.Configuration;
 
 using Serilog;
-using SsbService = System.ServiceProcess.ServiceBase;
 using System;
+using System.ServiceProcess;
 
 namespace MonitorIntegracaoECommerce
 {
@@ -24,7 +24,7 @@ namespace MonitorIntegracaoECommerce
                 isPedido = false,
                 isEntregaExpedicao = false,
                 isEntregaIntegrador = false,
-                rodarTodasThreads = false;
+                isSituacaoPedido = false;
             var services = new ServiceCollection();
 
             ConfigureServices(services);
@@ -60,7 +60,7 @@ namespace MonitorIntegracaoECommerce
                             isPedido = true;
                             break;
                         case "SPD":
-                            rodarTodasThreads = true;
+                            isSituacaoPedido = true;
                             break;
                         case "EMU":
                             isEntregaExpedicao = true;
@@ -74,7 +74,7 @@ namespace MonitorIntegracaoECommerce
                     }
                 }
 
-                var Main = new Main(isCategoria, isDepartamento, isMarca, isProduto, isEstoque, isPedido, rodarTodasThreads, isEntregaExpedicao, isEntregaIntegrador,
+                var Main = new Main(isCategoria, isDepartamento, isMarca, isProduto, isEstoque, isPedido, isSituacaoPedido, isEntregaExpedicao, isEntregaIntegrador,
                     isRun,
                     serviceProvider.GetRequiredService<ICategoriaService>(),
                     serviceProvider.GetRequiredService<IDepartamentoService>(),
@@ -100,7 +100,7 @@ namespace MonitorIntegracaoECommerce
                     isServicoRodando = true;
                     // Setta as configurações das threads
                     Main.SetRodarTodasThreads();
-                    SsbService.Run(Main);
+                    ServiceBase.Run(Main);
                     isServicoRodando = false;
                 }
 
