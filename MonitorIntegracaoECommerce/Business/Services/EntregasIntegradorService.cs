@@ -124,10 +124,6 @@ namespace MonitorIntegracaoECommerce.Business.Services
                         catch (Exception e)
                         {
                             erro = true;
-
-                            var ex = new Exception($"Erro ao integrar pedido faturado não entregue [{pedidoNaoEntregue.NumeroPedidoIntegrador}]", new Exception(e.Message));
-                            ex.Source = "MonitorIntegracaoECommerce.EntregasConfirmadasIntegrador";
-
                             LogError(e.Message);
                         }
                     }
@@ -142,8 +138,6 @@ namespace MonitorIntegracaoECommerce.Business.Services
             }
             catch (Exception ex)
             {
-                var newEx = new Exception($"Erro Ao Integrar Entregas {_iderisRepository.ObterNomePlataformaIntegracao()}/MU", new Exception(ex.Message));
-                newEx.Source = "MonitorIntegracaoECommerce.EntregasConfirmadasIntegrador";
                 LogError(ex.Message);
             }
 
@@ -427,16 +421,16 @@ namespace MonitorIntegracaoECommerce.Business.Services
         private void ObterDataHoraAtualBD(MuLogErroSiteDto muLogErro)
         {
             LogInfo($"Obtendo Data/Hora atual Banco de Dados.");
-            var respose = _muRepository.ObterDataHoraBancoDeDados();
-            if (respose.HasError)
+            var response = _muRepository.ObterDataHoraBancoDeDados();
+            if (response.HasError)
             {
                 muLogErro.Codigo = "0";
                 muLogErro.Operacao = OperacaoIntegracaoECommerce.VAL.ToString();
-                muLogErro.ComandoErro = respose.StringChamadaApi;
-                var mensagemErro = respose.HasError ? $" Mensagem de erro: {respose.Error.UserMessage}" : "";
+                muLogErro.ComandoErro = response.StringChamadaApi;
+                var mensagemErro = response.HasError ? $" Mensagem de erro: {response.Error.UserMessage}" : "";
                 throw new ExternalException($"Não foi possivel obter DataHora do banco de dados.{mensagemErro}");
             }
-            _dataHoraBD = respose.Data;
+            _dataHoraBD = response.Data;
             LogInfo($"Data/Hora atual Banco de Dados obtida com sucesso.");
         }
         #endregion

@@ -9,6 +9,7 @@ using MonitorIntegracaoECommerce.Infrastructure.MU.DTO;
 using Serilog;
 using Serilog.Core;
 using System;
+using System.Collections.Generic;
 
 namespace MonitorIntegracaoECommerce.Business.Services
 {
@@ -49,7 +50,7 @@ namespace MonitorIntegracaoECommerce.Business.Services
 
             try
             {
-                ResultadoOperacao<Infrastructure.Ideris.DTO.ResultadoOperacaoIderis<System.Collections.Generic.List<MarcaIderisDto>>> resultOp;
+                ResultadoOperacao<ResultadoOperacaoIderis<List<MarcaIderisDto>>> resultOp;
                 
                 while (true)
                 {
@@ -58,21 +59,20 @@ namespace MonitorIntegracaoECommerce.Business.Services
                     {
                         resultOp.Resultado.ObjetoRetorno.ForEach(marca =>
                         {
-                            var marca2 = marca;
                             var result = _muRepository.GravarMarcaProdutoECommerceApiMU(new DadosAdicionaisProdutoECommerceDto()
                             {
-                                Codigo = marca2.Id,
-                                Descricao = marca2.Descricao,
+                                Codigo = marca.Id,
+                                Descricao = marca.Descricao,
                                 OidPlataforma = _iderisRepository.ObterOidPlataforma()
                             });
 
                             if (result.HasError && !result.Error.UserMessage.Contains("já cadastrada para"))
                             {
-                                LogError($"Marca [{marca2.Id} - {marca2.Descricao}] integrada com ERRO: {result.Error.UserMessage}.");
+                                LogError($"Marca [{marca.Id} - {marca.Descricao}] integrada com ERRO: {result.Error.UserMessage}.");
                                 return;
                             }
 
-                            LogInfo($"Marca [{marca2.Id} - {marca2.Descricao}] integrada com SUCESSO.");
+                            LogInfo($"Marca [{marca.Id} - {marca.Descricao}] integrada com SUCESSO.");
                         });
 
                         pagina = limite;

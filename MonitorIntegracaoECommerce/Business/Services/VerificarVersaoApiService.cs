@@ -43,8 +43,6 @@ namespace MonitorIntegracaoECommerce.Business.Services
             catch (Exception ex)
             {
                 logger.Error("Erro Ao verificar versão da API MU: " + ex.Message);
-                var ect = new Exception("Erro Ao verificar versão da API MU.", new Exception(ex.Message));
-                ect.Source = "MonitorIntegracaoECommerce.VerificarVersaoApiService";
                 throw new Exception("Não foi possível inicializar o Monitor Integração e-Commerce: " + ex.Message);
             }
 
