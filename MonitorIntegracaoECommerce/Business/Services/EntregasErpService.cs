@@ -9,7 +9,6 @@ using MonitorIntegracaoECommerce.Infrastructure.MU.DTO;
 using MonitorIntegracaoECommerce.Infrastructure.MU.DTO.Geral;
 using Serilog;
 using Serilog.Core;
-using Serilog.Events;
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
@@ -47,11 +46,13 @@ namespace MonitorIntegracaoECommerce.Business.Services
 
         private void ConfigurarLog()
         {
-            string Data_Arquivo = DateTime.Now.ToString("dd/MM/yyyy").Replace("/", "_");
+            var dataLog = DateTime.Now.ToString("dd/MM/yyyy").Replace("/", "_");
 
             _log?.Dispose();
             _log = new LoggerConfiguration()
-                .WriteTo.File(TextHelper.ObterCaminhoLogs() + "LogEntregasConfirmadasExpedicao/" + Data_Arquivo + ".txt", LogEventLevel.Verbose, "{Timestamp:yyyy-MM-dd HH:mm:ss.fff zzz} [{Level:u3}] {Message:lj}{NewLine}{Exception}", null, 1073741824, null, false, true, null, RollingInterval.Infinite, false, 31, null, null)
+                .WriteTo.File(TextHelper.ObterCaminhoLogs() + "LogEntregasConfirmadasExpedicao/" + dataLog + ".txt",
+                    outputTemplate: "{Timestamp:yyyy-MM-dd HH:mm:ss.fff zzz} [{Level:u3}] {Message:lj}{NewLine}{Exception}",
+                    fileSizeLimitBytes: 1073741824, shared: true, retainedFileCountLimit: 31)
                 .CreateLogger();
 
             SetLogger(_log);
@@ -101,7 +102,7 @@ namespace MonitorIntegracaoECommerce.Business.Services
                             muLogErro.ComandoErro = "IntegrarEntregasErpParaIntegrador";
                             LogInfo("");
 
-                            if ((!item.NumeroPedidoIntegrador.Contains("TESTE#")))
+                            if (!item.NumeroPedidoIntegrador.Contains("TESTE#"))
                             {
                                 LogInfo($"Integrando nota fiscal[{item.NumeroOrdem}] do pedido [{item.NumeroPedidoErp}]" +
                                 $" com a API {_iderisRepository.ObterNomePlataformaIntegracao()}.");
