@@ -245,7 +245,7 @@ namespace MonitorIntegracaoECommerce.Business.Services
                 {
                     ResultadoOperacao<ResultadoOperacaoIderis<List<StatusPedidoIderisDto>>> resultadoIderis = _iderisRepository.ObterListaStatusECommerce(pagina, GetLogger());
 
-                    if (resultadoIderis.Status == 0 && resultadoIderis.Resultado.ObjetoRetorno.Count > 0)
+                    if (resultadoIderis.Status == StatusOperacao.SUCESSO && resultadoIderis.Resultado.ObjetoRetorno.Count > 0)
                     {
                         resultadoIderis.Resultado.ObjetoRetorno.ForEach(status => {
                             listaStatus.Add(status);
@@ -284,10 +284,10 @@ namespace MonitorIntegracaoECommerce.Business.Services
             _dicionarioParametros = new Dictionary<string, ParametrizacoesECommerceDto>();                        
             try
             {
-                ParametrizacoesECommerceDto statusObritra = ObterParametrizacaoIderis(STATUS_PEDIDO_IMPORTAR, _configuracoesPlataformaIderis.OidFilial, ObjetoIntegracaoECommerce.PARAMETRO);
+                ParametrizacoesECommerceDto statusImportar = ObterParametrizacaoIderis(STATUS_PEDIDO_IMPORTAR, _configuracoesPlataformaIderis.OidFilial, ObjetoIntegracaoECommerce.PARAMETRO);
                 ParametrizacoesECommerceDto statusCustomizado = ObterParametrizacaoIderis(NOVO_STATUS_PEDIDO_IMPORTADO, _configuracoesPlataformaIderis.OidFilial, ObjetoIntegracaoECommerce.PARAMETRO);
-                VerificarDuplicidadeParametros(statusObritra, statusCustomizado);
-                _dicionarioParametros.Add(STATUS_PEDIDO_IMPORTAR, statusObritra);
+                VerificarDuplicidadeParametros(statusImportar, statusCustomizado);
+                _dicionarioParametros.Add(STATUS_PEDIDO_IMPORTAR, statusImportar);
                 _dicionarioParametros.Add(NOVO_STATUS_PEDIDO_IMPORTADO, statusCustomizado);    
             }
             catch (Exception e)

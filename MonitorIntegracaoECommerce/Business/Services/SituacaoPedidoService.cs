@@ -289,13 +289,13 @@ namespace MonitorIntegracaoECommerce.Business.Services
 
                         TratarPedidoTeste(pedido, mulogErro);
                     }
-                    else if (pedido.SitVen == "2") //Faturado
+                    else if (pedido.SitVen == ((int)SituacaoVenda.Faturado).ToString())
                     {
                         LogInfo($"Tratando pedido faturado: {pedido.NumeroPedido}");
 
                         TratarPedidoFaturado(pedido, mulogErro);
                     }
-                    else if (pedido.SitVen == "3") //Cancelado
+                    else if (pedido.SitVen == ((int)SituacaoVenda.Cancelado).ToString())
                     {
                         LogInfo($"Tratando pedido cancelado: {pedido.NumeroPedido}");
 
