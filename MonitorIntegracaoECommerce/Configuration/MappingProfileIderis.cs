@@ -8,10 +8,10 @@ namespace MonitorIntegracaoECommerce.Configuration
         public MappingProfileIderis()
         {
             CreateMap(typeof(IderisResponseReturnDto<>), typeof(IderisResponseReturnDto<>));
-            ConfigurationIdirisMapping();                        
+            ConfigurationIderisMapping();                        
         }
 
-        private void ConfigurationIdirisMapping()
+        private void ConfigurationIderisMapping()
         {
             MapIderisCadastroMapping();
             MapIderisAtualizacaoMapping();

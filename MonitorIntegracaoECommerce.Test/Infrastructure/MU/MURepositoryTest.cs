@@ -9,8 +9,6 @@ using MonitorIntegracaoECommerce.Infrastructure.MU;
 using MonitorIntegracaoECommerce.Infrastructure.MU.DTO;
 using MonitorIntegracaoECommerce.Infrastructure.MU.DTO.Geral;
 using Xunit;
-using ControleIntegracaoNotaFiscalPedidoDto = MonitorIntegracaoECommerce.Infrastructure.MU.DTO.Geral.ControleIntegracaoNotaFiscalPedidoDto;
-using RegistrarEntregaDto = MonitorIntegracaoECommerce.Infrastructure.MU.DTO.RegistrarEntregaDto;
 
 namespace MonitorIntegracaoECommerce.Test.Infrastructure.MU
 {

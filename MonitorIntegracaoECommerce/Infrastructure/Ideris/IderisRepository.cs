@@ -614,7 +614,7 @@ namespace MonitorIntegracaoECommerce.Infrastructure.Ideris
                 if (log != null)
                 {
                     log.Information(iderisResult?.result?.ToString());
-                };
+                }
             }
             catch (AggregateException ex)
             {
@@ -637,7 +637,7 @@ namespace MonitorIntegracaoECommerce.Infrastructure.Ideris
                             {
                                 log.Information(iderisResult?.result?.ToString());
                             }
-                            ;
+
                             return true;
                         }
                         catch (AggregateException e)
@@ -802,7 +802,7 @@ namespace MonitorIntegracaoECommerce.Infrastructure.Ideris
                     if (!TextHelper.VerificarDataValida(dataMinima))
                     {
                         throw new Exception("Valor inválido para o parâmetro 'DataMinimaImportarPedidoIderis' do arquivo de configuração.");
-                    };
+                    }
                 }
                 catch (Exception)
                 {
@@ -867,7 +867,7 @@ namespace MonitorIntegracaoECommerce.Infrastructure.Ideris
             url = url
                 .SetQueryParam("orderCode", codigo, NullValueHandling.Ignore);
 
-            ResultadoOperacao<ResultadoOperacaoIderis<List<PedidoIderisDto>>> listaPedidos = new IderisHttpClient().GetAsync<List<PedidoIderisDto>>(url, GetAuthorizationHeader(), log).Result;;
+            ResultadoOperacao<ResultadoOperacaoIderis<List<PedidoIderisDto>>> listaPedidos = new IderisHttpClient().GetAsync<List<PedidoIderisDto>>(url, GetAuthorizationHeader(), log).Result;
 
             string pedidoId = listaPedidos.Resultado?.ObjetoRetorno?.FirstOrDefault()?.Id.ToString();
 
