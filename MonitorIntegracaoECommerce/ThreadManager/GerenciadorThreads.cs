@@ -187,7 +187,7 @@ namespace MonitorIntegracaoECommerce.ThreadManager
 
             _log.Information($"[Iniciando Thread] - {key}");
 
-            if (XmlMonitorIntegracaoECommerce.IsToBeExecuted(key) && VeriricarIntervaloExecucao(tipoIntegracao, PlataformaIntegradorECommerce.Ideris))
+            if (XmlMonitorIntegracaoECommerce.IsToBeExecuted(key) && VerificarIntervaloExecucao(tipoIntegracao, PlataformaIntegradorECommerce.Ideris))
             {
                 if (threadMonitor?.Thread?.IsAlive != true)
                 {
@@ -350,7 +350,7 @@ namespace MonitorIntegracaoECommerce.ThreadManager
             }
         }
         
-        private bool VeriricarIntervaloExecucao(TipoIntegracao tipoIntegracao, PlataformaIntegradorECommerce plataforma)
+        private bool VerificarIntervaloExecucao(TipoIntegracao tipoIntegracao, PlataformaIntegradorECommerce plataforma)
         {
             var key = $"{tipoIntegracao}[{plataforma}]";
 

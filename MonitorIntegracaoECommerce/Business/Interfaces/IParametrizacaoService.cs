@@ -19,7 +19,7 @@ namespace MonitorIntegracaoECommerce.Business.Interfaces
 
         void GerarDicionarioDeParametros();
 
-        ParametrizacoesECommerceDto? ObterParametrizacao(string nomeInternoParamentro);
+        ParametrizacoesECommerceDto? ObterParametrizacao(string nomeInternoParametro);
 
         PlataformaECommerceDto ObterConfiguracaoPlataformaIderis(bool buscarApi);
 

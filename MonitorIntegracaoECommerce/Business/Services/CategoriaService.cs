@@ -153,15 +153,15 @@ namespace MonitorIntegracaoECommerce.Business.Services
                             LogInfo($"Categoria [{categoria.Descricao}], IdIderis [{categoria.Id}] cadastrada com sucesso.");
 
                             LogInfo("Verificando se houve mundança de SubCategoria para Categoria no Ideris [" + categoria.Descricao + "].");
-                            ResponseMuDto<DadosAdicionaisProdutoECommerceDto> resultBuscaSubCatloPeloCodeIdIderis = _muRepository.ObterSubCategoriaPorCodigoIdIderis(new FiltroCategoriaDto()
+                            ResponseMuDto<DadosAdicionaisProdutoECommerceDto> resultBuscaSubCatPeloCodeIdIderis = _muRepository.ObterSubCategoriaPorCodigoIdIderis(new FiltroCategoriaDto()
                             {
                                 Codigo = categoria.Id,
                                 OidPlataforma = _iderisRepository.ObterOidPlataforma()
                             });
 
-                            if (!resultBuscaSubCatloPeloCodeIdIderis.HasError)
+                            if (!resultBuscaSubCatPeloCodeIdIderis.HasError)
                             {
-                                if (resultBuscaSubCatloPeloCodeIdIderis.Data != null)
+                                if (resultBuscaSubCatPeloCodeIdIderis.Data != null)
                                 {
                                     LogInfo("HOUVE mundança de SubCategoria para Categoria no Ideris [" + categoria.Descricao + "]. Ajustando cadastro na API MU.");
                                     ResponseMuDto<bool> resultExclusaoSubCatPeloCodeIdIderis = _muRepository.DeletarSubCategoriaPorCodigoIdIderis(new FiltroCategoriaDto()
@@ -185,7 +185,7 @@ namespace MonitorIntegracaoECommerce.Business.Services
                             }
                             else
                             {
-                                LogError($"Erro ao verificar se Categoria [{categoria.Descricao}], IdIderis [{categoria.Id}] já está cadastrada no banco MU como SubCategoria: {resultBuscaSubCatloPeloCodeIdIderis.Error.UserMessage}");
+                                LogError($"Erro ao verificar se Categoria [{categoria.Descricao}], IdIderis [{categoria.Id}] já está cadastrada no banco MU como SubCategoria: {resultBuscaSubCatPeloCodeIdIderis.Error.UserMessage}");
                             }
 
                         }
@@ -212,15 +212,15 @@ namespace MonitorIntegracaoECommerce.Business.Services
         {
             listaSubCategorias.ForEach(categoria =>
             {
-                ResponseMuDto<DadosAdicionaisProdutoECommerceDto> resultBuscaSubCatloPeloCodeIdIderis = _muRepository.ObterSubCategoriaPorCodigoIdIderis(new FiltroCategoriaDto()
+                ResponseMuDto<DadosAdicionaisProdutoECommerceDto> resultBuscaSubCatPeloCodeIdIderis = _muRepository.ObterSubCategoriaPorCodigoIdIderis(new FiltroCategoriaDto()
                 {
                     Codigo = categoria.Id,
                     OidPlataforma = _iderisRepository.ObterOidPlataforma()
                 });
 
-                if (!resultBuscaSubCatloPeloCodeIdIderis.HasError)
+                if (!resultBuscaSubCatPeloCodeIdIderis.HasError)
                 {
-                    if (resultBuscaSubCatloPeloCodeIdIderis.Data == null)
+                    if (resultBuscaSubCatPeloCodeIdIderis.Data == null)
                     {
                         // Gravar Subcategoria
                         LogInfo($"SubCategoria [{categoria.Descricao}], IdIderis [{categoria.Id}] ainda não foi cadastrada no banco MU. O Cadastro será realizado.");
@@ -236,15 +236,15 @@ namespace MonitorIntegracaoECommerce.Business.Services
                             LogInfo($"SubCategoria [{categoria.Descricao}], IdIderis [{categoria.Id}] cadastrada com sucesso.");
 
                             LogInfo("Verificando se houve mundança de Categoria para SubCategoria no Ideris [" + categoria.Descricao + "].");
-                            ResponseMuDto<CategoriaECommerceDto> resultBuscaCatloPeloCodeIdIderis = _muRepository.ObterCategoriaPorCodigoIdIderis(new FiltroCategoriaDto()
+                            ResponseMuDto<CategoriaECommerceDto> resultBuscaCatPeloCodeIdIderis = _muRepository.ObterCategoriaPorCodigoIdIderis(new FiltroCategoriaDto()
                             {
                                 Codigo = categoria.Id,
                                 OidPlataforma = _iderisRepository.ObterOidPlataforma()
                             });
 
-                            if (!resultBuscaCatloPeloCodeIdIderis.HasError)
+                            if (!resultBuscaCatPeloCodeIdIderis.HasError)
                             {
-                                if (resultBuscaCatloPeloCodeIdIderis.Data != null)
+                                if (resultBuscaCatPeloCodeIdIderis.Data != null)
                                 {
                                     LogInfo("HOUVE mundança de Categoria para SubCategoria no Ideris [" + categoria.Descricao + "]. Ajustando cadastro na API MU.");
                                     ResponseMuDto<bool> resultExclusaoCatPeloCodeIdIderis = _muRepository.DeletarCategoriaPorCodigoIdIderis(new FiltroCategoriaDto()
@@ -268,7 +268,7 @@ namespace MonitorIntegracaoECommerce.Business.Services
                             }
                             else
                             {
-                                LogError($"Erro ao verificar se SubCategoria [{categoria.Descricao}], IdIderis [{categoria.Id}] já está cadastrada no banco MU como Categoria: {resultBuscaCatloPeloCodeIdIderis.Error.UserMessage}");
+                                LogError($"Erro ao verificar se SubCategoria [{categoria.Descricao}], IdIderis [{categoria.Id}] já está cadastrada no banco MU como Categoria: {resultBuscaCatPeloCodeIdIderis.Error.UserMessage}");
                             }
 
                         }
@@ -286,7 +286,7 @@ namespace MonitorIntegracaoECommerce.Business.Services
                 }
                 else
                 {
-                    LogError($"Erro ao verificar se SubCategoria [{categoria.Descricao}], IdIderis [{categoria.Id}] já está cadastrada no banco MU: {resultBuscaSubCatloPeloCodeIdIderis.Error.UserMessage}");
+                    LogError($"Erro ao verificar se SubCategoria [{categoria.Descricao}], IdIderis [{categoria.Id}] já está cadastrada no banco MU: {resultBuscaSubCatPeloCodeIdIderis.Error.UserMessage}");
                 }
             });
         }

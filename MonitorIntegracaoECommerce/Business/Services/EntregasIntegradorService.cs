@@ -22,7 +22,7 @@ namespace MonitorIntegracaoECommerce.Business.Services
         private IParametrizacaoService _parametrizacaoService;
 
         private string _statusPedidoCancelado;
-        private string _statusPedidoEntegue;
+        private string _statusPedidoEntregue;
         private string _statusPedidoFaturado;
         private int _idStatusPedidosEntregues;
         private bool _atualizarStatus;
@@ -83,7 +83,7 @@ namespace MonitorIntegracaoECommerce.Business.Services
                 ObterParametroStatusPedidoEntregue();
                 ObterParametroStatusPedidoFaturado();
                 ObterListaStatusIntegrador();
-                _idStatusPedidosEntregues = VerificarExistenciaStatusNoIntegrador(_statusPedidoEntegue, STATUS_PEDIDO_ENTREGUE, muLogErro);
+                _idStatusPedidosEntregues = VerificarExistenciaStatusNoIntegrador(_statusPedidoEntregue, STATUS_PEDIDO_ENTREGUE, muLogErro);
 
                 BuscarPedidosFaturadosNaoEntreguesERP(muLogErro);
                 
@@ -265,7 +265,7 @@ namespace MonitorIntegracaoECommerce.Business.Services
 
         private bool ValidarPedidoComStatusEntregue(PedidoDetalhadoIderisDto pedido)
         {
-            if (pedido.statusDescription.Trim().ToUpper().Equals(_statusPedidoEntegue.Trim().ToUpper()))
+            if (pedido.statusDescription.Trim().ToUpper().Equals(_statusPedidoEntregue.Trim().ToUpper()))
             {
                 return true;
             }
@@ -326,14 +326,14 @@ namespace MonitorIntegracaoECommerce.Business.Services
             var parametro = _parametrizacaoService.ObterParametrizacao(STATUS_PEDIDO_ENTREGUE);
             if (parametro != null)
             {
-                _statusPedidoEntegue = parametro.Valor;
+                _statusPedidoEntregue = parametro.Valor;
             }
             else
             {
                 throw new ExternalException($"Não foi possível obter parâmetro do status de pedidos entregues. Verifique o LOG pelo objeto 'PARAMETRO' para verificar os erros.");
             }
 
-            LogInfo($"Status de pedidos entregues [{_statusPedidoEntegue}] da plataforma [{_iderisRepository.ObterNomePlataformaIntegracao()}] obtido com sucesso.");
+            LogInfo($"Status de pedidos entregues [{_statusPedidoEntregue}] da plataforma [{_iderisRepository.ObterNomePlataformaIntegracao()}] obtido com sucesso.");
         }
 
         private void ObterParametroStatusPedidoFaturado()
@@ -355,16 +355,16 @@ namespace MonitorIntegracaoECommerce.Business.Services
 
         private void VerificarDuplicidadeStatusPedidoCanceladoEntregue()
         {
-            LogInfo($"Verificando duplicidade dos parâmetros {_statusPedidoCancelado} e {_statusPedidoEntegue}");
-            _parametrizacaoService.VerificarDuplicidadeParametros(_statusPedidoCancelado, _statusPedidoEntegue, STATUS_PEDIDO_CANCELADO, STATUS_PEDIDO_ENTREGUE, ObjetoIntegracaoECommerce.ENTREGAPEDIDO);
-            LogInfo($"Verificação dos parâmetros {_statusPedidoCancelado} e {_statusPedidoEntegue} concluída com sucesso!");
+            LogInfo($"Verificando duplicidade dos parâmetros {_statusPedidoCancelado} e {_statusPedidoEntregue}");
+            _parametrizacaoService.VerificarDuplicidadeParametros(_statusPedidoCancelado, _statusPedidoEntregue, STATUS_PEDIDO_CANCELADO, STATUS_PEDIDO_ENTREGUE, ObjetoIntegracaoECommerce.ENTREGAPEDIDO);
+            LogInfo($"Verificação dos parâmetros {_statusPedidoCancelado} e {_statusPedidoEntregue} concluída com sucesso!");
         }
 
         private void VerificarDuplicidadeStatusPedidoFaturadoEntregue()
         {
-            LogInfo($"Verificando duplicidade dos parâmetros {_statusPedidoFaturado} e {_statusPedidoEntegue}");
-            _parametrizacaoService.VerificarDuplicidadeParametros(_statusPedidoFaturado, _statusPedidoEntegue, STATUS_PEDIDO_FATURADO, STATUS_PEDIDO_ENTREGUE, ObjetoIntegracaoECommerce.ENTREGAPEDIDO);
-            LogInfo($"Verificação dos parâmetros {_statusPedidoFaturado} e {_statusPedidoEntegue} concluída com sucesso!");
+            LogInfo($"Verificando duplicidade dos parâmetros {_statusPedidoFaturado} e {_statusPedidoEntregue}");
+            _parametrizacaoService.VerificarDuplicidadeParametros(_statusPedidoFaturado, _statusPedidoEntregue, STATUS_PEDIDO_FATURADO, STATUS_PEDIDO_ENTREGUE, ObjetoIntegracaoECommerce.ENTREGAPEDIDO);
+            LogInfo($"Verificação dos parâmetros {_statusPedidoFaturado} e {_statusPedidoEntregue} concluída com sucesso!");
         }
 
         //métodos para obtenção de status de integrador (ideris)

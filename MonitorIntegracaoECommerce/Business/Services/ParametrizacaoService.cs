@@ -363,9 +363,9 @@ namespace MonitorIntegracaoECommerce.Business.Services
 
         }
 
-        public ParametrizacoesECommerceDto ObterParametrizacao(string nomeInternoParamentro)
+        public ParametrizacoesECommerceDto ObterParametrizacao(string nomeInternoParametro)
         {
-            return _dicionarioParametros.TryGetValue(nomeInternoParamentro ?? "", out var parametrizacao) ? parametrizacao : null;
+            return _dicionarioParametros.TryGetValue(nomeInternoParametro ?? "", out var parametrizacao) ? parametrizacao : null;
         }
 
         public PlataformaECommerceDto ObterConfiguracaoPlataformaIderis(bool buscarApi)

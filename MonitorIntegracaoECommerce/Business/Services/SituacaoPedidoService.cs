@@ -180,11 +180,11 @@ namespace MonitorIntegracaoECommerce.Business.Services
         {
             LogInfo("Obtendo status de pedidos cancelados MU");
 
-            var paramentroStatusPedidoCancelado = _parametrizacaoService.ObterParametrizacao(STATUS_PEDIDO_CANCELADO);
+            var parametroStatusPedidoCancelado = _parametrizacaoService.ObterParametrizacao(STATUS_PEDIDO_CANCELADO);
 
-            if (paramentroStatusPedidoCancelado != null)
+            if (parametroStatusPedidoCancelado != null)
             {
-                _statusPedidoCanceladoMU = paramentroStatusPedidoCancelado;
+                _statusPedidoCanceladoMU = parametroStatusPedidoCancelado;
             }
             else
             {
@@ -198,10 +198,10 @@ namespace MonitorIntegracaoECommerce.Business.Services
         {
             LogInfo("Obtendo status de pedidos faturados MU");
 
-            var paramentroStatusPedidoFaturado = _parametrizacaoService.ObterParametrizacao(STATUS_PEDIDO_FATURADO);
-            if (paramentroStatusPedidoFaturado != null)
+            var parametroStatusPedidoFaturado = _parametrizacaoService.ObterParametrizacao(STATUS_PEDIDO_FATURADO);
+            if (parametroStatusPedidoFaturado != null)
             {
-                _statusPedidoFaturadoMU = paramentroStatusPedidoFaturado;
+                _statusPedidoFaturadoMU = parametroStatusPedidoFaturado;
             }
             else
             {

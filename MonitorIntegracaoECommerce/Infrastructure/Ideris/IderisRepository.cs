@@ -428,9 +428,9 @@ namespace MonitorIntegracaoECommerce.Infrastructure.Ideris
                         log.Information("Endpoint Ideris: " + endPoint);
                         log.Information("");
                         log.Information("Serializando Obejto para Json.");
-                        var dadoSerialiado = JsonConvert.SerializeObject(data);
+                        var dadoSerializado = JsonConvert.SerializeObject(data);
                         log.Information("");
-                        log.Information("Json envio: " + dadoSerialiado);
+                        log.Information("Json envio: " + dadoSerializado);
 
                     }
                     catch (Exception ex)
@@ -542,9 +542,9 @@ namespace MonitorIntegracaoECommerce.Infrastructure.Ideris
                         log.Information("Endpoint Ideris: " + endPoint);
                         log.Information("");
                         log.Information("Serializando Obejto para Json.");
-                        var dadoSerialiado = JsonConvert.SerializeObject(data);
+                        var dadoSerializado = JsonConvert.SerializeObject(data);
                         log.Information("");
-                        log.Information("Json envio: " + dadoSerialiado);
+                        log.Information("Json envio: " + dadoSerializado);
 
                     }
                     catch (Exception ex)
