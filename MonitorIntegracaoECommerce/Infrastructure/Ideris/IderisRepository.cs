@@ -689,14 +689,14 @@ namespace MonitorIntegracaoECommerce.Infrastructure.Ideris
                         }
                     }
 
-                    if (inner is BadRequestException badRequestException1)
+                    if (inner is BadRequestException badRequestInnerException)
                     {
                         if (log != null)
                         {
-                            log.Error("Erro: " + badRequestException1.Message);
+                            log.Error("Erro: " + badRequestInnerException.Message);
                         }
 
-                        throw badRequestException1;
+                        throw badRequestInnerException;
                     }
 
                     return false;
